@@ -1,0 +1,10 @@
+namespace Garravel
+{
+	/// <summary>
+	/// Returns an object form of the instance.
+	/// </summary>
+	public interface ISerializable
+	{
+		object Serialize();
+	}
+}
