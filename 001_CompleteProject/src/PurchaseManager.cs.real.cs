@@ -39,7 +39,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
         ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 
         // Ask for the products list for non consumable product types
-        Dictionary<string, ResourceDescription>.ValueCollection resourceDescs = ApplicationManager.instance.DataBank.GetResourceDescriptionsByBehavior(BehaviorNames.BEHAVIOUR_PURCHASE);
+        List<ResourceDescription> resourceDescs = ApplicationManager.instance.DataBank.GetResourceDescriptionsByBehavior(BehaviorNames.BEHAVIOUR_PURCHASE);
 
         foreach (ResourceDescription desc in resourceDescs)
         {
@@ -90,7 +90,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
         Debug.Log("ProcessPurchase Success: Product: " + args.purchasedProduct.definition.storeSpecificId + " transactionId " + args.purchasedProduct.transactionID);
-        Dictionary<string, ResourceDescription>.ValueCollection resourceDescs = ApplicationManager.instance.DataBank.GetResourceDescriptionsByBehavior(BehaviorNames.BEHAVIOUR_PURCHASE);
+        List<ResourceDescription> resourceDescs = ApplicationManager.instance.DataBank.GetResourceDescriptionsByBehavior(BehaviorNames.BEHAVIOUR_PURCHASE);
 
         // inform the purchase behaviour to start the purchase
         foreach (ResourceDescription desc in resourceDescs)

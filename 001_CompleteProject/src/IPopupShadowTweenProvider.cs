@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Shows and hides the shadow behind the popups.
+/// </summary>
+public interface IPopupShadowTweenProvider
+{
+    void Initialize(GameObject shadow);
+
+    void Cleanup();
+
+    void Show(Action onComplete);
+
+    void Hide(Action onComplete = null);
+
+    void HideInstantly();
+}
