@@ -46,6 +46,7 @@ namespace Example
             popupManager.popupShadow.transform.SetParent(managers.transform);
             popupManager.popupTween = managers.AddComponent<EasyTween>();
             popupManager.popupTween.onAnimationFinished.AddListener(popupManager.TweenActionComplete);
+            new GameObject("loader", typeof(CleanLoader));
         }
     }
 }

@@ -90,4 +90,21 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         GetTaskManager.AddTask(sceneChangeTask, 0, "Go to menu scene");
         GetTaskManager.StartTasks();
     }
+
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            Popup currentPopup = PopupManager.CurrentPopup;
+            if (currentPopup != null)
+            {
+                currentPopup.OnEscapeButton();
+            }
+            else
+            {
+                bool playing = SceneManager.GetActiveScene().name == "Game";
+                new ShowBasePopupCommand(playing ? PopupNames.QUIT_GAMEPLAY_POPUP : PopupNames.QUIT_GAME_POPUP).Execute();
+            }
+        }
+    }
 }
