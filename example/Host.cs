@@ -24,7 +24,7 @@ namespace Example
             CommunicationManager.API_URL = serverUrl + "/?q=Api/";
             CommunicationManager.CONFIG_URL = serverUrl + "/defs.json";
             Player.RegisterScene(FirstScene, BuildFirstScene);
-            Player.RegisterScene("Menu", () => { });
+            Player.RegisterScene("Menu", BuildMenu);
             Player.LoadSceneNow(FirstScene);
         }
 
@@ -46,7 +46,42 @@ namespace Example
             popupManager.popupShadow.transform.SetParent(managers.transform);
             popupManager.popupTween = managers.AddComponent<EasyTween>();
             popupManager.popupTween.onAnimationFinished.AddListener(popupManager.TweenActionComplete);
-            new GameObject("loader", typeof(CleanLoader));
+            managers.AddComponent<TaskManager>();
+            var loader = new GameObject("loader", typeof(CleanLoader), typeof(ProgressBarController));
+            loader.GetComponent<ProgressBarController>().taskManager = managers.GetComponent<TaskManager>();
+        }
+
+        /// <summary>
+        /// The menu: MainMenuController with its three screens; the world screen holds the five world
+        /// slots in a scroll snap, the level screen pages the level slots (view Menu/LevelSlotsPage).
+        /// </summary>
+        static void BuildMenu()
+        {
+            var root = new GameObject("MainMenu");
+            var controller = root.AddComponent<MainMenuController>();
+            controller.screenWithPlayButtonCanvas = Child(root, "screenWithPlayButtonCanvas", typeof(ScreenWithPlayButtonCanvas));
+            controller.worldSelectorCanvas = Child(root, "worldSelectorCanvas", typeof(WorldSelectorCanvas), typeof(UnityEngine.UI.Extensions.HorizontalScrollSnap));
+            controller.levelSelectorCanvas = Child(root, "levelSelectorCanvas", typeof(LevelSelectorCanvas), typeof(UnityEngine.UI.Extensions.HorizontalScrollSnap));
+
+            var worlds = controller.worldSelectorCanvas.GetComponent<WorldSelectorCanvas>();
+            worlds.horizontalScrollSnap = controller.worldSelectorCanvas.GetComponent<UnityEngine.UI.Extensions.HorizontalScrollSnap>();
+            controller.worldSnap = worlds.horizontalScrollSnap;
+            worlds.contentPanel = worlds.transform;
+            worlds.slots = new System.Collections.Generic.List<WorldSelectorSlot>();
+            for (int i = 0; i < 5; i++)
+                worlds.slots.Add(Child(controller.worldSelectorCanvas, "world" + i, typeof(WorldSelectorSlot)).GetComponent<WorldSelectorSlot>());
+
+            var levels = controller.levelSelectorCanvas.GetComponent<LevelSelectorCanvas>();
+            levels.horizontalScrollSnap = controller.levelSelectorCanvas.GetComponent<UnityEngine.UI.Extensions.HorizontalScrollSnap>();
+            levels.contentPanel = levels.transform;
+            levels.slot = Resources.Load<GameObject>("Menu/LevelSlotsPage");
+        }
+
+        static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            child.transform.SetParent(parent.transform, false);
+            return child;
         }
     }
 }

@@ -76,15 +76,20 @@ namespace Example
             }
         }
 
-        /// <summary>A tap on the active Button or Toggle of that name.</summary>
-        static void Tap(string name)
+        /// <summary>A tap on the active Button or Toggle of that name, or of that path's end such as "world1/playButton".</summary>
+        public static void Tap(string name)
         {
-            foreach (Selectable target in UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s.name == name))
+            foreach (Selectable target in UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => PathOf(s.transform).EndsWith("/" + name)))
             {
                 bool tapped = target is Button ? ((Button)target).Tap() : target is Toggle && ((Toggle)target).Tap();
                 if (tapped) return;
             }
             throw new ArgumentException("Nothing to tap named " + name);
+        }
+
+        static string PathOf(Transform t)
+        {
+            return t == null ? "" : PathOf(t.parent) + "/" + t.name;
         }
 
         /// <summary>The scene, the open popups, the visible texts and the player's coins and progress.</summary>
@@ -97,6 +102,9 @@ namespace Example
             Console.WriteLine("popups: " + (popups.Count == 0 ? "none" : string.Join(", ", popups.Select(p => p.name.Replace("(Clone)", "")))));
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
                 Console.WriteLine("text " + text.name + ": " + text.text);
+            foreach (LevelSlotController slot in UnityEngine.Object.FindObjectsOfType<LevelSlotController>())
+                Console.WriteLine("level slot " + slot.name + ": " + slot.levelNumber.text + (slot.lockView.activeSelf ? " locked" : " open")
+                    + (slot.LevelThumbal.texture != null ? " thumbnail " + slot.LevelThumbal.texture.name : ""));
             DataBank bank = app.DataBank;
             Console.WriteLine("coins: " + bank.getActualCurrency());
             Console.WriteLine("pen: " + DataBank.userModel.ActivePen);

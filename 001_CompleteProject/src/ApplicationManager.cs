@@ -19,6 +19,8 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
     public PopupManager PopupManager { get; private set; }
     public ShareManager GetShareManager { get; private set; }
     public PurchaseManager GetPurchaseManager { get; private set; }
+    public ScreenshotsManager GetScreenshotsManager { get; private set; }
+    public AssetBundleManager AssetBundleManager { get; private set; }
 
     public override void Init()
     {
@@ -30,6 +32,8 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         PopupManager = Manager<PopupManager>();
         GetShareManager = Manager<ShareManager>();
         GetPurchaseManager = Manager<PurchaseManager>();
+        GetScreenshotsManager = Manager<ScreenshotsManager>();
+        AssetBundleManager = Manager<AssetBundleManager>();
     }
 
     private T Manager<T>() where T : Component
@@ -85,9 +89,18 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         OfflineManager.LoadOfflineData();
         OfflineManager.SendOfflineProgress();
 
+        LoadAssetBundlesTask loadAssetBundlesTask = gameObject.AddComponent<LoadAssetBundlesTask>();
+        loadAssetBundlesTask.assetBundleManager = AssetBundleManager;
+        GetTaskManager.AddTask(loadAssetBundlesTask, 0, "Load asset bundles");
         SceneChangeTask sceneChangeTask = gameObject.AddComponent<SceneChangeTask>();
         sceneChangeTask.sceneName = GameConst.NEXT_SCENE;
-        GetTaskManager.AddTask(sceneChangeTask, 0, "Go to menu scene");
+        GetTaskManager.AddTask(sceneChangeTask, 1, "Go to menu scene");
+
+        ProgressBarController progressBar = FindObjectOfType<ProgressBarController>();
+        if (progressBar != null)
+        {
+            progressBar.Init();
+        }
         GetTaskManager.StartTasks();
     }
 

@@ -21,6 +21,7 @@ namespace UnityEngine
         public static string persistentDataPath { get { Directory.CreateDirectory(Player.PersistentDataPath); return Player.PersistentDataPath; } }
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static string dataPath { get { return Player.ResourcesPath; } }
+        public static string streamingAssetsPath { get { return Path.Combine(Path.GetDirectoryName(Player.ResourcesPath), "StreamingAssets"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return true; } }

@@ -32,10 +32,19 @@ namespace UnityEngine
         public void Render() { }
     }
 
+    public enum RenderTextureFormat { ARGB32, Default }
+
+    /// <summary>A render target; it stays blank, as nothing renders here.</summary>
     public class RenderTexture : Texture
     {
         public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public void Release() { }
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
     }
 }

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Loads the thumbnails bundle into the AssetBundleManager. Without a bundle the menu shows no
+/// bundled thumbnails, and start-up goes on.
+/// </summary>
+public class LoadAssetBundlesTask : MonoBehaviour, ITask
+{
+    public AssetBundleManager assetBundleManager;
+
+    public event TaskDelegate complete;
+    public event TaskDelegate fail;
+
+    public void Execute()
+    {
+        assetBundleManager.LoadAssetBundle(AssetBundleManager.THUMBNAILS_BUNDLE);
+        if (complete != null)
+        {
+            complete(this);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using Example;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MenuTests : GameFixture
+    {
+        static void Tap(string name)
+        {
+            Program.Tap(name);
+            Player.Run(0.5f);
+        }
+
+        static string Slots()
+        {
+            return string.Join(" ", UnityEngine.Object.FindObjectsOfType<LevelSlotController>()
+                .Select(s => s.levelNumber.text + (s.lockView.activeSelf ? "L" : "")));
+        }
+
+        static string Screens(string url, string data)
+        {
+            StartGame(url, data, true);
+            string shown = MainMenuController.lastScreen.ToString();
+            Tap("playButton");
+            shown += " " + MainMenuController.lastScreen + GameObject.Find("worldSelectorCanvas").activeSelf;
+            Tap("world0/playButton");
+            shown += " " + MainMenuController.lastScreen;
+            Tap("backButton");
+            return shown + " " + MainMenuController.lastScreen;
+        }
+
+        [Fact]
+        public void PlayOpensTheWorldsAndAWorldItsLevelsWhichGoBack()
+        {
+            Assert.Equal("PLAY_BUTTON WORLD_SELECTORTrue LEVEL_SELECTOR WORLD_SELECTOR",
+                Device.Run<string>((Func<string, string, string>)Screens, server.BaseUrl, dataPath));
+        }
+
+        static string WorldLevels(string url, string data, string world)
+        {
+            StartGame(url, data, true);
+            Tap("playButton");
+            Tap(world + "/playButton");
+            return MainMenuController.currentWorldIndex + ": " + Slots();
+        }
+
+        [Fact]
+        public void AWorldSlotOpensThatWorldsLevelsLockedButTheCurrentOne()
+        {
+            var levels = (Func<string, string, string, string>)WorldLevels;
+            Assert.Equal("0: 1 2L 3L 4L", Device.Run<string>(levels, server.BaseUrl, dataPath, "world0"));
+            Assert.Equal("1: 5L 6L 7L", Device.Run<string>(levels, server.BaseUrl, dataPath, "world1"));
+        }
+
+        static string PlayAndComeBack(string url, string data)
+        {
+            StartGame(url, data, true);
+            CheatManager.Test();
+            Tap("playButton");
+            Tap("world1/playButton");
+            string before = Slots() + " page " + GameObject.Find("levelSelectorCanvas").GetComponent<UnityEngine.UI.Extensions.HorizontalScrollSnap>().CurrentPage;
+            Tap("slot2/playButton");
+            string played = Player.ActiveScene + " " + MainMenuController.currentSelectedLevel;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
+            Player.Run(0.5f);
+            return before + ", " + played + ", " + MainMenuController.lastScreen + " " + GameObject.Find("levelSelectorCanvas").activeSelf;
+        }
+
+        [Fact]
+        public void ALevelSlotLoadsTheGameWithThatLevelAndTheMenuComesBackToTheLevels()
+        {
+            Assert.Equal("5 6 7 page 0, Game lvl006, LEVEL_SELECTOR True",
+                Device.Run<string>((Func<string, string, string>)PlayAndComeBack, server.BaseUrl, dataPath));
+        }
+    }
+}
