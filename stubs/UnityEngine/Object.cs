@@ -74,6 +74,7 @@ namespace UnityEngine
             isAsset = Player.LoadingAsset;
             transformValue = new RectTransform();
             transformValue.Attach(this);
+            components.Add(transformValue);
             if (!isAsset) Player.Register(this);
             foreach (Type t in types) AddComponent(t);
         }

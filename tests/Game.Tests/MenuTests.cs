@@ -76,5 +76,23 @@ namespace Game.Tests
             Assert.Equal("5 6 7 page 0, Game lvl006, LEVEL_SELECTOR True",
                 Device.Run<string>((Func<string, string, string>)PlayAndComeBack, server.BaseUrl, dataPath));
         }
+    
+        static string TapWhilePopupOpen(string url, string data)
+        {
+            StartGame(url, data, true);
+            Tap("playButton");
+            Tap("world0/playButton");
+            var popup = new GameObject("popup", typeof(Popup)).GetComponent<Popup>();
+            popup.Show(ApplicationManager.instance.PopupManager);
+            Player.Run(0.5f);
+            Tap("slot1/playButton");
+            return Player.ActiveScene;
+        }
+
+        [Fact]
+        public void ALevelTapIsIgnoredWhileAPopupIsOpen()
+        {
+            Assert.Equal("Menu", Device.Run<string>((Func<string, string, string>)TapWhilePopupOpen, server.BaseUrl, dataPath));
+        }
     }
 }
