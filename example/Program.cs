@@ -68,6 +68,10 @@ namespace Example
                 case "offline":
                     Player.Online = words[1] != "on";
                     break;
+                case "scene":
+                    Player.LoadSceneNow(words[1]);
+                    Player.Run(1f);
+                    break;
                 case "screen":
                     PrintScreen();
                     break;
@@ -95,7 +99,7 @@ namespace Example
         /// <summary>The scene, the open popups, the visible texts and the player's coins and progress.</summary>
         public static void PrintScreen()
         {
-            Console.WriteLine("scene: " + Player.ActiveScene);
+            Console.WriteLine("scene: " + Player.ActiveScene + (Player.ActiveScene == "Game" ? " (level " + MainMenuController.currentSelectedLevel + ")" : ""));
             var app = ApplicationManager.tryInstance;
             if (app == null) return;
             var popups = app.PopupManager.GetAllOpenedPopups();

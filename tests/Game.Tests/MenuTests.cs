@@ -95,4 +95,36 @@ namespace Game.Tests
             Assert.Equal("Menu", Device.Run<string>((Func<string, string, string>)TapWhilePopupOpen, server.BaseUrl, dataPath));
         }
     }
+
+    public class LevelPageTests : GameFixture
+    {
+        public LevelPageTests() : base(ServedDefs()) { }
+
+        /// <summary>The shipped config with four more levels in the first world: eight, on two pages.</summary>
+        static string ServedDefs()
+        {
+            string levels = string.Concat(Enumerable.Range(5, 4).Select(i =>
+                "{\"levelId\": \"more" + i + "\", \"name\": \"more\", \"coins\": 5, \"world\": 0, \"next\": \"\", \"index\": " + (10 + i) + "},"));
+            string path = System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory("defs").FullName, "defs.json");
+            System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(Host.DefsPath).Replace("\"level\": [", "\"level\": [" + levels));
+            return path;
+        }
+
+        static int OpenedPage(string url, string data)
+        {
+            StartGame(url, data, true);
+            CheatManager.Test();
+            Program.Tap("playButton");
+            Player.Run(0.5f);
+            Program.Tap("world0/playButton");
+            Player.Run(0.5f);
+            return GameObject.Find("levelSelectorCanvas").GetComponent<UnityEngine.UI.Extensions.HorizontalScrollSnap>().CurrentPage;
+        }
+
+        [Fact]
+        public void TheLevelSelectorOpensOnThePageOfTheLastFinishedLevel()
+        {
+            Assert.Equal(1, Device.Run<int>((Func<string, string, int>)OpenedPage, server.BaseUrl, dataPath));
+        }
+    }
 }
