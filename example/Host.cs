@@ -47,6 +47,11 @@ namespace Example
             popupManager.popupTween = managers.AddComponent<EasyTween>();
             popupManager.popupTween.onAnimationFinished.AddListener(popupManager.TweenActionComplete);
             managers.AddComponent<TaskManager>();
+            managers.AddComponent<AudioListener>();
+            managers.AddComponent<SoundManager>().configs = new[] { Resources.Load<SoundConfig>("Sounds/SoundConfig") };
+            var music = managers.AddComponent<ThemeMusic>();
+            music.musics = new[] { Resources.Load<AudioClip>("Music/theme") };
+            music.playOnAwake = "theme";
             var loader = new GameObject("loader", typeof(CleanLoader), typeof(ProgressBarController));
             loader.GetComponent<ProgressBarController>().taskManager = managers.GetComponent<TaskManager>();
         }

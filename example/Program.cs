@@ -21,7 +21,7 @@ namespace Example
             string dataPath = dataArg >= 0 && dataArg + 1 < args.Length ? args[dataArg + 1] : Path.Combine(Path.GetTempPath(), "line-game-example");
             Player.EchoLog = args.Contains("--log");
 
-            using (var server = new GameServer.Server(Host.DefsPath))
+            using (server = new GameServer.Server(Host.DefsPath))
             {
                 server.Start();
                 Host.Start(server.BaseUrl, dataPath, online);
@@ -46,6 +46,8 @@ namespace Example
             return 0;
         }
 
+        static GameServer.Server server;
+
         static void Do(string[] words)
         {
             switch (words[0])
@@ -54,7 +56,7 @@ namespace Example
                     Player.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
                 case "tap":
-                    Tap(words[1]);
+                    Tap(words[1], string.Join(" ", words.Skip(2)));
                     Player.Run(1f);
                     break;
                 case "key":
@@ -72,6 +74,17 @@ namespace Example
                     Player.LoadSceneNow(words[1]);
                     Player.Run(1f);
                     break;
+                case "login":
+                    server.LoginElsewhere();
+                    break;
+                case "call":
+                    Call call = words[1] == "changeName" ? new CallChangeName(words[2]) : (Call)new CallRewardVideo(int.Parse(words[2]));
+                    call.successful += answer => Console.WriteLine("  answered: " + answer);
+                    call.failed += answer => Console.WriteLine("  failed: " + answer);
+                    ApplicationManager.instance.CommunicationManager.AddToQueue(call);
+                    Player.Run(1f);
+                    Console.WriteLine("  server: player " + server.Name + ", coins " + server.Coins);
+                    break;
                 case "screen":
                     PrintScreen();
                     break;
@@ -80,12 +93,16 @@ namespace Example
             }
         }
 
-        /// <summary>A tap on the active Button or Toggle of that name, or of that path's end such as "world1/playButton".</summary>
-        public static void Tap(string name)
+        /// <summary>
+        /// A tap on the active Button or Toggle of that name, or of that path's end such as
+        /// "world1/playButton"; on a Dropdown, the choice of the option with that text.
+        /// </summary>
+        public static void Tap(string name, string option = "")
         {
             foreach (Selectable target in UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => PathOf(s.transform).EndsWith("/" + name)))
             {
-                bool tapped = target is Button ? ((Button)target).Tap() : target is Toggle && ((Toggle)target).Tap();
+                bool tapped = target is Button ? ((Button)target).Tap() : target is Toggle ? ((Toggle)target).Tap()
+                    : target is Dropdown && ((Dropdown)target).Tap(option);
                 if (tapped) return;
             }
             throw new ArgumentException("Nothing to tap named " + name);
@@ -106,6 +123,10 @@ namespace Example
             Console.WriteLine("popups: " + (popups.Count == 0 ? "none" : string.Join(", ", popups.Select(p => p.name.Replace("(Clone)", "")))));
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
                 Console.WriteLine("text " + text.name + ": " + text.text);
+            foreach (Toggle toggle in UnityEngine.Object.FindObjectsOfType<Toggle>())
+                Console.WriteLine("toggle " + toggle.name + ": " + (toggle.isOn ? "on" : "off"));
+            foreach (Dropdown dropdown in UnityEngine.Object.FindObjectsOfType<Dropdown>())
+                Console.WriteLine("dropdown " + dropdown.name + ": " + string.Join(" | ", dropdown.options.Select((o, i) => i == dropdown.value ? "[" + o.text + "]" : o.text)));
             foreach (LevelSlotController slot in UnityEngine.Object.FindObjectsOfType<LevelSlotController>())
                 Console.WriteLine("level slot " + slot.name + ": " + slot.levelNumber.text + (slot.lockView.activeSelf ? " locked" : " open")
                     + (slot.LevelThumbal.texture != null ? " thumbnail " + slot.LevelThumbal.texture.name : ""));

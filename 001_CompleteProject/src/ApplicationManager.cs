@@ -21,6 +21,11 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
     public PurchaseManager GetPurchaseManager { get; private set; }
     public ScreenshotsManager GetScreenshotsManager { get; private set; }
     public AssetBundleManager AssetBundleManager { get; private set; }
+    public VideoRecordingManager VideoRecordingManager { get; private set; }
+    public AdsManager AdsManager { get; private set; }
+    public AchivmentManager AchivmentManager { get; private set; }
+    public SoundManager SoundManager { get; private set; }
+    public ThemeMusic ThemeMusic { get; private set; }
 
     public override void Init()
     {
@@ -34,6 +39,11 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         GetPurchaseManager = Manager<PurchaseManager>();
         GetScreenshotsManager = Manager<ScreenshotsManager>();
         AssetBundleManager = Manager<AssetBundleManager>();
+        VideoRecordingManager = Manager<VideoRecordingManager>();
+        AdsManager = Manager<AdsManager>();
+        AchivmentManager = Manager<AchivmentManager>();
+        SoundManager = Manager<SoundManager>();
+        ThemeMusic = Manager<ThemeMusic>();
     }
 
     private T Manager<T>() where T : Component

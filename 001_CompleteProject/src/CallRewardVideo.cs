@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using SimpleJSON;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public class CallRewardVideo : Call
 {

@@ -28,13 +28,13 @@ public class InGamePopup : Popup {
     public override void OnPrepareToShow() {
         base.OnPrepareToShow();
         PlayInSound();
-        Evt.Dispatch(showEvent);
+        GarraVel.Evt.Dispatch(showEvent);
     }
 
     public override void OnPrepareToHide() {
         base.OnPrepareToHide();
         PlayOutSound();
-        Evt.Dispatch(hideEvent);
+        GarraVel.Evt.Dispatch(hideEvent);
     }
 
     private void PlayInSound() {

@@ -114,7 +114,7 @@ public class ThemeMusic : MonoSingleton<ThemeMusic>
 				volume = rate;
 				audioVolume = volume;
 			}),
-			Call.Get (()=>{
+			Garravel.Call.Get (()=>{
 				if (onFinishFade != null)
 					onFinishFade();
 			})

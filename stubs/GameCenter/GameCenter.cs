@@ -16,3 +16,16 @@ namespace UnityEngine.SocialPlatforms.GameCenter
         }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for UnityEngine.Social with Game Center as the active platform.</summary>
+    public static class Social
+    {
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            SocialPlatforms.GameCenter.GameCenterPlatform.Achievements[achievementID] = progress;
+            if (callback != null) callback(true);
+        }
+    }
+}

@@ -154,6 +154,16 @@ namespace GameServer
         }
         public int CountOf(string typeId) { lock (gate) return Count(typeId); }
 
+        /// <summary>Another device logs in to the player's account: the session the game holds is replaced.</summary>
+        public void LoginElsewhere()
+        {
+            lock (gate)
+            {
+                if (sid != null) oldSids.Add(sid);
+                sid = Guid.NewGuid().ToString("N");
+            }
+        }
+
         // ---- HTTP ----
 
         void Loop()

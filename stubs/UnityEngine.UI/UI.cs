@@ -1,6 +1,7 @@
 // Stand-in for Unity UI (UnityEngine.UI): graphics keep what they show, a Button's onClick and a
 // Toggle's onValueChanged are invoked by the host's tap, as Unity's event system would.
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -83,6 +84,36 @@ namespace UnityEngine.UI
         {
             if (!isActiveAndEnabled || !interactable) return false;
             isOn = !isOn;
+            return true;
+        }
+    }
+
+    public class Dropdown : Selectable
+    {
+        public class OptionData { public string text; }
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        [SerializeField] int m_Value;
+        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                value = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1));
+                if (m_Value == value) return;
+                m_Value = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        /// <summary>Host: the player opens the list and taps the option with this text.</summary>
+        public bool Tap(string optionText)
+        {
+            int index = options.FindIndex(o => o.text == optionText);
+            if (!isActiveAndEnabled || !interactable || index < 0) return false;
+            value = index;
             return true;
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources and its asset types: reads the Resources folder copied beside the
 // game. A TextAsset is a file's text (any extension), a GameObject is a view file (<path>.prefab),
-// Sprite/Texture2D/AudioClip/Material are blank placeholders named after the path. Nothing behind a
+// Sprite/Texture2D/AudioClip/Material are blank placeholders named after the path, a ScriptableObject
+// is an asset file (<path>.asset, JSON field values). Nothing behind a
 // path gives null, as in Unity.
 using System;
 using System.Collections.Generic;
@@ -41,6 +42,22 @@ namespace UnityEngine
                 return type == typeof(GameObject) || type == typeof(Object) ? asset : ((GameObject)asset).GetComponent(type);
             }
             string name = Path.GetFileName(path);
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                // an asset file (<path>.asset, JSON): the field values the inspector holds
+                string file = files.FirstOrDefault(f => f.EndsWith(".asset"));
+                if (file == null) return null;
+                Object asset;
+                if (!loaded.TryGetValue("asset:" + path, out asset))
+                {
+                    ScriptableObject made = ScriptableObject.CreateInstance(type);
+                    made.name = name;
+                    using (var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)))
+                        foreach (var p in doc.RootElement.EnumerateObject()) Views.SetMember(made, p.Name, p.Value, null);
+                    loaded["asset:" + path] = asset = made;
+                }
+                return asset;
+            }
             if (type == typeof(TextAsset) || type == typeof(Object)) return new TextAsset(File.ReadAllBytes(files[0])) { name = name };
             if (type == typeof(Sprite)) return new Sprite { name = name, texture = new Texture2D(4, 4) { name = name } };
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(4, 4) { name = name };

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine.StandIn;
 using Xunit;
@@ -31,6 +32,19 @@ namespace Game.Tests
             Host.Start(serverUrl, dataPath, online);
             Assert.True(Player.RunUntil(() => Player.ActiveScene == "Menu", 30f), "the game did not reach the menu");
             Player.Run(0.5f);
+        }
+
+        /// <summary>A tap as the example's command does it, then half a second of play.</summary>
+        protected static void Tap(string name, string option = "")
+        {
+            Program.Tap(name, option);
+            Player.Run(0.5f);
+        }
+
+        /// <summary>The open popups' names, in the manager's order.</summary>
+        protected static string Popups()
+        {
+            return string.Join(" ", ApplicationManager.instance.PopupManager.GetAllOpenedPopups().Select(p => p.name.Replace("(Clone)", "")));
         }
 
         protected static DataBank Bank

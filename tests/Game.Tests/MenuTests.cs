@@ -9,12 +9,6 @@ namespace Game.Tests
 {
     public class MenuTests : GameFixture
     {
-        static void Tap(string name)
-        {
-            Program.Tap(name);
-            Player.Run(0.5f);
-        }
-
         static string Slots()
         {
             return string.Join(" ", UnityEngine.Object.FindObjectsOfType<LevelSlotController>()

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using Garravel;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PopupTests : GameFixture
+    {
+        static string BackKey(string url, string data)
+        {
+            StartGame(url, data, true);
+            var seen = new List<string>();
+            Action press = () => { Input.PressKey(KeyCode.Escape); Player.Run(0.5f); seen.Add(Popups()); };
+            press();
+            Tap("noButton");
+            seen.Add(Popups());
+            press();
+            press();
+            press();
+            Tap("yesButton");
+            return string.Join(",", seen) + " quit " + Player.QuitRequested;
+        }
+
+        [Fact]
+        public void TheBackKeyOpensTheQuitPopupWhoseYesEndsTheGame()
+        {
+            Assert.Equal("QuitGamePopup,,QuitGamePopup,,QuitGamePopup quit True",
+                Device.Run<string>((Func<string, string, string>)BackKey, server.BaseUrl, dataPath));
+        }
+
+        static string OtherSession(string url, string data, Action loginElsewhere)
+        {
+            StartGame(url, data, true);
+            loginElsewhere();
+            string answer = null;
+            var call = new CallChangeName("Bob");
+            call.failed += result => answer = "failed";
+            ApplicationManager.instance.CommunicationManager.AddToQueue(call);
+            Player.Run(1f);
+            var popup = (ErrorPopup)ApplicationManager.instance.PopupManager.CurrentPopup;
+            return answer + " " + Popups() + ": " + popup.errorMessage.text;
+        }
+
+        [Fact]
+        public void ACallAnsweredWithCodeZeroShowsTheMultisessionPopup()
+        {
+            Assert.Equal("failed MultisessionPopup: Your account is in use on another device. This session has ended.",
+                Device.Run<string>((Func<string, string, Action, string>)OtherSession, server.BaseUrl, dataPath, (Action)server.LoginElsewhere));
+            Assert.NotEqual("Bob", server.Name);
+        }
+
+        static string Calls(string url, string data)
+        {
+            StartGame(url, data, true);
+            string answers = "";
+            var changeName = new CallChangeName("Bob");
+            changeName.failed += result => answers += "name failed ";
+            var rewardVideo = new CallRewardVideo(5);
+            rewardVideo.successful += result => answers += "reward " + result;
+            ApplicationManager.instance.CommunicationManager.AddToQueue(changeName);
+            ApplicationManager.instance.CommunicationManager.AddToQueue(rewardVideo);
+            Player.Run(1f);
+            return answers;
+        }
+
+        [Fact]
+        public void ChangeNameAndRewardVideoReachTheServer()
+        {
+            Assert.Equal("reward {\"response\":{}}", Device.Run<string>((Func<string, string, string>)Calls, server.BaseUrl, dataPath));
+            Assert.Equal("Bob", server.Name);
+            Assert.Equal(105, server.Coins);
+        }
+
+        class Ranked : Popup
+        {
+            public PopupPriority rank = PopupPriority.Normal;
+            public override PopupPriority Priority { get { return rank; } }
+        }
+
+        static string Queue(string url, string data)
+        {
+            StartGame(url, data, true);
+            var shown = new List<string>();
+            Func<string, PopupPriority, Popup> show = (name, rank) =>
+            {
+                var popup = new GameObject(name).AddComponent<Ranked>();
+                popup.rank = rank;
+                popup.onShowed += p => shown.Add(p.name);
+                popup.Show(ApplicationManager.instance.PopupManager);
+                return popup;
+            };
+            Popup first = show("first", PopupPriority.Normal);
+            Player.Run(0.5f);
+            show("low", PopupPriority.Low);
+            show("second", PopupPriority.Normal);
+            Popup high = show("high", PopupPriority.High);
+            Player.Run(0.5f);
+            string queued = Popups();
+            high.Close();
+            Player.Run(1f);
+            first.Close();
+            Player.Run(1f);
+            ApplicationManager.instance.PopupManager.CurrentPopup.Close();
+            Player.Run(1f);
+            return queued + " / " + string.Join(" ", shown) + " / " + Popups();
+        }
+
+        [Fact]
+        public void PopupsShowOneAtATimeByPriorityThenInTheOrderTheyCame()
+        {
+            Assert.Equal("high first second low / first high first second low / low",
+                Device.Run<string>((Func<string, string, string>)Queue, server.BaseUrl, dataPath));
+        }
+
+        static string Texts(string url, string data)
+        {
+            StartGame(url, data, true);
+            var error = new ShowBasePopupCommand(PopupNames.ERROR_POPUP, "no way");
+            error.Execute();
+            Player.Run(0.5f);
+            string texts = ((ErrorPopup)error.Popup).errorMessage.text;
+            error.Popup.OnEscapeButton();
+            Player.Run(0.5f);
+            var info = new ShowBasePopupCommand(PopupNames.INFO_POPUP, new PopupData<string>("note"));
+            info.Execute();
+            Player.Run(0.5f);
+            texts += " " + ((InfoPopup)info.Popup).infoText.text + " " + Popups();
+            Tap("closeButton");
+            var timed = new GameObject("timed").AddComponent<TPopup>();
+            timed.Show(ApplicationManager.instance.PopupManager);
+            Player.Run(3.8f);
+            texts += " " + Popups();
+            Player.Run(0.5f);
+            return texts + "," + Popups() + "," + error.IsOpened + info.IsOpened;
+        }
+
+        [Fact]
+        public void ErrorAndInfoPopupsShowTheirTextAndATimedPopupClosesItselfAfterFourSeconds()
+        {
+            Assert.Equal("no way note InfoPopup timed,,FalseFalse", Device.Run<string>((Func<string, string, string>)Texts, server.BaseUrl, dataPath));
+        }
+    }
+}
