@@ -64,6 +64,7 @@ namespace Example
         {
             var root = new GameObject("MainMenu");
             var controller = root.AddComponent<MainMenuController>();
+            controller.shareImage = new Texture2D(4, 4) { name = "shareImage" };   // the scene's art: a blank placeholder
             controller.screenWithPlayButtonCanvas = Child(root, "screenWithPlayButtonCanvas", typeof(ScreenWithPlayButtonCanvas));
             controller.worldSelectorCanvas = Child(root, "worldSelectorCanvas", typeof(WorldSelectorCanvas), typeof(UnityEngine.UI.Extensions.HorizontalScrollSnap));
             controller.levelSelectorCanvas = Child(root, "levelSelectorCanvas", typeof(LevelSelectorCanvas), typeof(UnityEngine.UI.Extensions.HorizontalScrollSnap));
