@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using UnityEngine;
+using System.Linq;
+using DigitalRuby.FastLineRenderer;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -25,6 +28,7 @@ namespace Example
             CommunicationManager.CONFIG_URL = serverUrl + "/defs.json";
             Player.RegisterScene(FirstScene, BuildFirstScene);
             Player.RegisterScene("Menu", BuildMenu);
+            Player.RegisterScene("Game", BuildGame);
             Player.LoadSceneNow(FirstScene);
         }
 
@@ -81,6 +85,99 @@ namespace Example
             levels.horizontalScrollSnap = controller.levelSelectorCanvas.GetComponent<UnityEngine.UI.Extensions.HorizontalScrollSnap>();
             levels.contentPanel = levels.transform;
             levels.slot = Resources.Load<GameObject>("Menu/LevelSlotsPage");
+        }
+
+        /// <summary>
+        /// A level: "-GameplayManagers" with the managers GameManager finds on itself, the canvas
+        /// (1080x1920 units, seen whole by "GameplayCamera") with the level's containers, the two
+        /// dots, the walls, the buttons, the pencil and the hint's pen and lines, and the four
+        /// borders outside the screen.
+        /// </summary>
+        static void BuildGame()
+        {
+            var camera = new GameObject("GameplayCamera", typeof(Camera)).GetComponent<Camera>();
+            camera.orthographicSize = 960;
+            var canvas = new GameObject("GameCanvas");
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(1080, 1920);
+            var config = Resources.Load<PhysicsConfig>("Configs/PhysicsConfig");
+
+            var managers = new GameObject("-GameplayManagers");
+            var game = managers.AddComponent<GameManager>();
+            var builder = managers.AddComponent<LevelBuilder>();
+            var walls = managers.AddComponent<WallController>();
+            var draw = managers.AddComponent<DrawLineManager>();
+            var tutorial = managers.AddComponent<TutorialManager>();
+            var pool = managers.AddComponent<GamePoolManager>();
+            var physics = managers.AddComponent<PhysicsManager>();
+            var borders = managers.AddComponent<OutsideBordersController>();
+
+            builder.background = Child(canvas, "background", typeof(Image)).GetComponent<Image>();
+            builder.obstacleTransform = Child(canvas, "obstacles").transform;
+            var lines = Child(canvas, "lines");
+            var tapDots = Child(canvas, "tapDots");
+            builder.obstacleFrontOfDotsTransform = Child(canvas, "obstaclesFrontOfDots").transform;
+            game.dots = new DotController[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var dot = Child(canvas, "dot" + (i + 1), typeof(Image), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(DotController));
+                dot.tag = DotController.TAG_DOT;
+                game.dots[i] = dot.GetComponent<DotController>();
+                game.dots[i].checkCollision = true;
+            }
+            game.dots[0].isMainDot = true;
+            game.dots[0].gameObject.AddComponent<DotEatAnimation>().eatClip = new AnimationClip { name = "eat" };   // art: a blank placeholder
+            builder.firstDot = game.dots[0].transform;
+            builder.secondDot = game.dots[1].transform;
+            game.exitButton = Child(canvas, "exitButton", typeof(Button)).GetComponent<Button>();
+            game.replayButton = Child(canvas, "replayButton", typeof(Button)).GetComponent<Button>();
+            game.hintButton = tutorial.hintButton = Child(canvas, "hintButton", typeof(Button)).GetComponent<Button>();
+
+            builder.wallController = walls;
+            builder.physicsConfig = draw.physicsConfig = physics.physicsConfig = config;
+            walls.canvasRect = (RectTransform)canvas.transform;
+            walls.wallTop = Wall(canvas, "wallTop", 0, 980, 0);
+            walls.wallBottom = Wall(canvas, "wallBottom", 0, -980, 0);
+            walls.wallLeft = Wall(canvas, "wallLeft", -560, 0, 90);
+            walls.wallRight = Wall(canvas, "wallRight", 560, 0, 90);
+
+            draw.lineContainer = pool.lineContainer = lines.transform;
+            draw.dotLineContainer = tapDots;
+            pool.dotContainer = tapDots.transform;
+            draw.mainCamera = pool.mainCamera = camera;
+            draw.linePhysicsMaterial = Resources.Load<PhysicsMaterial2D>("Physics/Line");
+            var pencil = Child(canvas, "pencil", typeof(PencilController)).GetComponent<PencilController>();
+            pencil.pencil = pencil.gameObject;
+            pencil._image = Child(pencil.gameObject, "pencilImage", typeof(Image)).GetComponent<Image>();
+            draw.pencilController = pencil;
+            draw.helperLineController = Child(canvas, "helperLine", typeof(FastLineRenderer), typeof(HelperLineController)).GetComponent<HelperLineController>();
+
+            tutorial.tutorialPen = Child(canvas, "tutorialPen", typeof(Image)).GetComponent<Image>();
+            tutorial.lineRenderer = Child(canvas, "hintLine", typeof(FastLineRenderer)).GetComponent<FastLineRenderer>();
+            tutorial.bezierLineRenderer = Child(canvas, "hintCurve", typeof(FastLineRenderer)).GetComponent<FastLineRenderer>();
+
+            physics.defaultMaterial = Resources.Load<PhysicsMaterial2D>("Physics/Default");
+            physics.dotColliders = game.dots.Select(d => (Collider2D)d.GetComponent<CircleCollider2D>()).ToArray();
+            borders.gameManager = game;
+            var anchors = new[] { Vector2.down, Vector2.left, Vector2.right, Vector2.up };
+            var names = new[] { "outsideBottom", "outsideLeft", "outsideRight", "outsideTop" };
+            // the boxes are sized for a 768 units high screen: scaled up, they lie outside the view
+            var outside = Child(managers, "outsideBorders");
+            outside.transform.localScale = new Vector3(5, 5, 1);
+            borders.elements = anchors.Select((a, i) =>
+            {
+                var element = Child(outside, names[i], typeof(OutsideBorderElement)).GetComponent<OutsideBorderElement>();
+                element.posAnchor = a;
+                return element;
+            }).ToArray();
+        }
+
+        static GameObject Wall(GameObject canvas, string name, float x, float y, float angle)
+        {
+            var wall = Child(canvas, name, typeof(Image), typeof(BoxCollider2D));
+            wall.transform.localPosition = new Vector3(x, y, 0);
+            wall.transform.localEulerAngles = new Vector3(0, 0, angle);
+            wall.GetComponent<BoxCollider2D>().size = new Vector2(1, 40);
+            return wall;
         }
 
         static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using DigitalRuby.FastLineRenderer;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -74,6 +75,13 @@ namespace Example
                     Player.LoadSceneNow(words[1]);
                     Player.Run(1f);
                     break;
+                case "draw":
+                    Draw(words.Skip(1).Select(ParsePoint).ToArray());
+                    break;
+                case "touch":
+                    UnityEngine.StandIn.Physics.Contact(GameObject.Find(words[1]), GameObject.Find(words[2]));
+                    Player.Run(1f);
+                    break;
                 case "login":
                     server.LoginElsewhere();
                     break;
@@ -91,6 +99,69 @@ namespace Example
                 default:
                     throw new ArgumentException("Unknown command: " + words[0]);
             }
+        }
+
+        static Vector2 ParsePoint(string xy)
+        {
+            string[] parts = xy.Split(',');
+            return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// The finger pressed at the first point (level units, as the level file places things),
+        /// moved through the others a frame each, and lifted at the last.
+        /// </summary>
+        public static void Draw(params Vector2[] points)
+        {
+            Camera camera = GameObject.Find("GameplayCamera").GetComponent<Camera>();
+            foreach (Vector2 point in points)
+            {
+                Input.SetPointer(camera.WorldToScreenPoint(point), true);
+                Player.Step();
+            }
+            Input.SetPointer(camera.WorldToScreenPoint(points[points.Length - 1]), false);
+            Player.Step();
+            Player.Run(0.5f);
+        }
+
+        static System.Collections.Generic.IEnumerable<Transform> Kids(Transform t)
+        {
+            return Enumerable.Range(0, t.childCount).Select(t.GetChild).ToList();
+        }
+
+        static string Xy(Vector2 v)
+        {
+            return "(" + Math.Round(v.x) + "," + Math.Round(v.y) + ")";
+        }
+
+        static string Colliders(GameObject g)
+        {
+            return string.Join(", ", g.GetComponents<Collider2D>().Select(c => (c.isTrigger ? "trigger " : "") + (c is BoxCollider2D ? "box " + Xy(((BoxCollider2D)c).size)
+                : c is CircleCollider2D ? "circle " + Math.Round(((CircleCollider2D)c).radius) : c is PolygonCollider2D ? "polygon of " + ((PolygonCollider2D)c).pathCount + " paths" : c.GetType().Name))
+                .Concat(Kids(g.transform).Select(t => t.GetComponent<Collider2D>()).Where(c => c != null).Select(c => "child " + c.name + " " + (c.isTrigger ? "trigger " : "") + c.GetType().Name))
+                .GroupBy(d => d).Select(d => (d.Count() > 1 ? d.Count() + " x " : "") + d.Key));
+        }
+
+        /// <summary>The level: obstacles, dots, lines and tap dots, the pencil and the hint.</summary>
+        static void PrintLevel()
+        {
+            foreach (Transform t in Kids(GameObject.Find("obstacles").transform).Concat(Kids(GameObject.Find("obstaclesFrontOfDots").transform)))
+                Console.WriteLine("obstacle " + t.name.Replace("(Clone)", "") + ": at " + Xy(((RectTransform)t).anchoredPosition) + " size " + Xy(((RectTransform)t).sizeDelta)
+                    + (t.GetComponent<Collider2D>() != null ? ", " + Colliders(t.gameObject) : "") + (t.GetComponent<Rigidbody2D>() != null && !t.GetComponent<Rigidbody2D>().isKinematic ? ", moving" : ""));
+            foreach (DotController dot in UnityEngine.Object.FindObjectsOfType<DotController>())
+                Console.WriteLine("dot " + dot.name + ": at " + Xy(((RectTransform)dot.transform).anchoredPosition) + (dot.GetComponent<Rigidbody2D>().isKinematic ? "" : ", running"));
+            var lines = Kids(GameObject.Find("lines").transform).Where(t => t.gameObject.activeSelf && t.GetComponent<FastLineRenderer>().Points.Count > 0).ToList();
+            foreach (Transform line in lines)
+            {
+                Collider2D[] colliders = line.GetComponentsInChildren<Collider2D>().Where(c => !c.isTrigger).ToArray();
+                Console.WriteLine("line: " + line.GetComponent<FastLineRenderer>().Points.Count + " points" + (colliders.Length == 0 ? "" : ", colliders span x "
+                    + Math.Round(colliders.Min(c => c.bounds.min.x)) + ".." + Math.Round(colliders.Max(c => c.bounds.max.x)) + " y " + Math.Round(colliders.Min(c => c.bounds.min.y)) + ".." + Math.Round(colliders.Max(c => c.bounds.max.y)))
+                    + ": " + Colliders(line.gameObject) + (line.GetComponent<Rigidbody2D>().isKinematic ? "" : ", falling"));
+            }
+            int tapDots = Kids(GameObject.Find("tapDots").transform).Count(t => t.GetComponent<Collider2D>().isTrigger || t.GetComponents<Collider2D>().Length > 1);
+            if (tapDots > 0) Console.WriteLine("tap dots: " + tapDots);
+            if (GameObject.Find("pencilImage") != null && GameObject.Find("pencilImage").GetComponent<Image>().color == Color.red) Console.WriteLine("pencil: red (blocked)");
+            if (GameObject.Find("tutorialPen") != null) Console.WriteLine("hint: shown");
         }
 
         /// <summary>
@@ -130,6 +201,7 @@ namespace Example
             foreach (LevelSlotController slot in UnityEngine.Object.FindObjectsOfType<LevelSlotController>())
                 Console.WriteLine("level slot " + slot.name + ": " + slot.levelNumber.text + (slot.lockView.activeSelf ? " locked" : " open")
                     + (slot.LevelThumbal.texture != null ? " thumbnail " + slot.LevelThumbal.texture.name : ""));
+            if (Player.ActiveScene == "Game") PrintLevel();
             DataBank bank = app.DataBank;
             Console.WriteLine("coins: " + bank.getActualCurrency());
             Console.WriteLine("pen: " + DataBank.userModel.ActivePen);

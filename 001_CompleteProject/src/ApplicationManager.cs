@@ -9,6 +9,9 @@ using UnityHelpers;
 /// </summary>
 public class ApplicationManager : MonoSingleton<ApplicationManager>
 {
+    /// <summary>Set once the managers exist; a scene opened on its own (as in the editor) runs without them.</summary>
+    public static bool InitApplication { get; private set; }
+
     public GameObject waitCanvas;
     public Camera applicationCamera;
 
@@ -44,6 +47,7 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         AchivmentManager = Manager<AchivmentManager>();
         SoundManager = Manager<SoundManager>();
         ThemeMusic = Manager<ThemeMusic>();
+        InitApplication = true;
     }
 
     private T Manager<T>() where T : Component

@@ -147,7 +147,7 @@ public class GameManager : MonoBehaviour
         {
             element.Active();
         });
-        Evt.Dispatch(startLevel);
+        GarraVel.Evt.Dispatch(startLevel);
     }
 
     IEnumerator StopDots()

@@ -74,13 +74,19 @@ namespace Garravel
 		{
 		}
 
-		protected abstract void Update(float t);
+		protected internal abstract void Update(float t);
 	}
 
 	/// <summary>Holds the action it started, so starting another or cancelling stops the old one.</summary>
 	public struct ActionHolder
 	{
 		private BaseAction action;
+
+		/// <summary>Holds an action already started.</summary>
+		public ActionHolder(BaseAction action)
+		{
+			this.action = action;
+		}
 
 		public void StartAction(BaseAction newAction, GameObject target)
 		{
@@ -95,6 +101,22 @@ namespace Garravel
 			{
 				action.Cancel();
 				action = null;
+			}
+		}
+	}
+
+	public static class ActionHolderListExtension
+	{
+		public static void AddAction(this List<ActionHolder> holders, BaseAction action)
+		{
+			holders.Add(new ActionHolder(action));
+		}
+
+		public static void CancelAllActions(this List<ActionHolder> holders)
+		{
+			foreach (ActionHolder holder in holders)
+			{
+				holder.CancelAction();
 			}
 		}
 	}

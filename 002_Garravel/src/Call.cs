@@ -18,7 +18,7 @@ namespace Garravel
 			called = false;
 		}
 
-		protected override void Update(float t)
+		protected internal override void Update(float t)
 		{
 			if (!called)
 			{

@@ -43,7 +43,7 @@ namespace Garravel
 			return dt;
 		}
 
-		protected override void Update(float t)
+		protected internal override void Update(float t)
 		{
 		}
 	}

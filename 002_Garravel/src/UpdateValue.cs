@@ -15,7 +15,7 @@ namespace Garravel
 			return new UpdateValue { from = from, to = to, duration = duration, onUpdate = onUpdate };
 		}
 
-		protected override void Update(float t)
+		protected internal override void Update(float t)
 		{
 			onUpdate(Mathf.Lerp(from, to, t));
 		}

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Resources and its asset types: reads the Resources folder copied beside the
 // game. A TextAsset is a file's text (any extension), a GameObject is a view file (<path>.prefab),
 // Sprite/Texture2D/AudioClip/Material are blank placeholders named after the path, a ScriptableObject
-// is an asset file (<path>.asset, JSON field values). Nothing behind a
+// or PhysicsMaterial2D is an asset file (<path>.asset, JSON field values). Nothing behind a
 // path gives null, as in Unity.
 using System;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ namespace UnityEngine
                 return type == typeof(GameObject) || type == typeof(Object) ? asset : ((GameObject)asset).GetComponent(type);
             }
             string name = Path.GetFileName(path);
-            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            if (typeof(ScriptableObject).IsAssignableFrom(type) || type == typeof(PhysicsMaterial2D))
             {
                 // an asset file (<path>.asset, JSON): the field values the inspector holds
                 string file = files.FirstOrDefault(f => f.EndsWith(".asset"));
@@ -50,7 +50,7 @@ namespace UnityEngine
                 Object asset;
                 if (!loaded.TryGetValue("asset:" + path, out asset))
                 {
-                    ScriptableObject made = ScriptableObject.CreateInstance(type);
+                    Object made = type == typeof(PhysicsMaterial2D) ? new PhysicsMaterial2D() : (Object)ScriptableObject.CreateInstance(type);
                     made.name = name;
                     using (var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)))
                         foreach (var p in doc.RootElement.EnumerateObject()) Views.SetMember(made, p.Name, p.Value, null);
@@ -62,7 +62,8 @@ namespace UnityEngine
             if (type == typeof(Sprite)) return new Sprite { name = name, texture = new Texture2D(4, 4) { name = name } };
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(4, 4) { name = name };
             if (type == typeof(AudioClip)) return new AudioClip { name = name };
-            if (type == typeof(Material)) return new Material { name = name };
+            if (type == typeof(AnimationClip)) return new AnimationClip { name = name };
+            if (type == typeof(Material)) return new Material { name = name, mainTexture = new Texture2D(4, 4) { name = name } };
             return null;
         }
 
@@ -178,8 +179,12 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        readonly System.Collections.Generic.Dictionary<string, Vector2> textureScales = new System.Collections.Generic.Dictionary<string, Vector2>();
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
+        public int renderQueue { get; set; } = 2000;
+        public void SetTextureScale(string name, Vector2 scale) { textureScales[name] = scale; }
+        public Vector2 GetTextureScale(string name) { Vector2 scale; return textureScales.TryGetValue(name, out scale) ? scale : Vector2.one; }
         public Material() { }
         public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
     }
