@@ -152,6 +152,7 @@ namespace Example
             draw.helperLineController = Child(canvas, "helperLine", typeof(FastLineRenderer), typeof(HelperLineController)).GetComponent<HelperLineController>();
 
             tutorial.tutorialPen = Child(canvas, "tutorialPen", typeof(Image)).GetComponent<Image>();
+            tutorial.tutorialPen.gameObject.SetActive(false);
             tutorial.lineRenderer = Child(canvas, "hintLine", typeof(FastLineRenderer)).GetComponent<FastLineRenderer>();
             tutorial.bezierLineRenderer = Child(canvas, "hintCurve", typeof(FastLineRenderer)).GetComponent<FastLineRenderer>();
 

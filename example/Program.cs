@@ -136,7 +136,7 @@ namespace Example
 
         static string Colliders(GameObject g)
         {
-            return string.Join(", ", g.GetComponents<Collider2D>().Select(c => (c.isTrigger ? "trigger " : "") + (c is BoxCollider2D ? "box " + Xy(((BoxCollider2D)c).size)
+            return string.Join(", ", g.GetComponents<Collider2D>().Where(c => c.enabled).Select(c => (c.isTrigger ? "trigger " : "") + (c is BoxCollider2D ? "box " + Xy(((BoxCollider2D)c).size)
                 : c is CircleCollider2D ? "circle " + Math.Round(((CircleCollider2D)c).radius) : c is PolygonCollider2D ? "polygon of " + ((PolygonCollider2D)c).pathCount + " paths" : c.GetType().Name))
                 .Concat(Kids(g.transform).Select(t => t.GetComponent<Collider2D>()).Where(c => c != null).Select(c => "child " + c.name + " " + (c.isTrigger ? "trigger " : "") + c.GetType().Name))
                 .GroupBy(d => d).Select(d => (d.Count() > 1 ? d.Count() + " x " : "") + d.Key));
@@ -147,7 +147,8 @@ namespace Example
         {
             foreach (Transform t in Kids(GameObject.Find("obstacles").transform).Concat(Kids(GameObject.Find("obstaclesFrontOfDots").transform)))
                 Console.WriteLine("obstacle " + t.name.Replace("(Clone)", "") + ": at " + Xy(((RectTransform)t).anchoredPosition) + " size " + Xy(((RectTransform)t).sizeDelta)
-                    + (t.GetComponent<Collider2D>() != null ? ", " + Colliders(t.gameObject) : "") + (t.GetComponent<Rigidbody2D>() != null && !t.GetComponent<Rigidbody2D>().isKinematic ? ", moving" : ""));
+                    + (t.GetComponents<Collider2D>().Any(c => c.enabled) ? ", " + Colliders(t.gameObject) : "") + (t.GetComponent<Rigidbody2D>() != null && !t.GetComponent<Rigidbody2D>().isKinematic ? ", dynamic" : "")
+                    + (t.GetComponent<Graphic>() != null && !t.GetComponent<Graphic>().enabled ? ", faded" : ""));
             foreach (DotController dot in UnityEngine.Object.FindObjectsOfType<DotController>())
                 Console.WriteLine("dot " + dot.name + ": at " + Xy(((RectTransform)dot.transform).anchoredPosition) + (dot.GetComponent<Rigidbody2D>().isKinematic ? "" : ", running"));
             var lines = Kids(GameObject.Find("lines").transform).Where(t => t.gameObject.activeSelf && t.GetComponent<FastLineRenderer>().Points.Count > 0).ToList();

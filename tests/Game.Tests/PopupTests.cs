@@ -34,6 +34,7 @@ namespace Game.Tests
         static string OtherSession(string url, string data, Action loginElsewhere)
         {
             StartGame(url, data, true);
+            Player.Run(2f);   // the start-up's calls are answered
             loginElsewhere();
             string answer = null;
             var call = new CallChangeName("Bob");
