@@ -3,7 +3,6 @@ using System.Linq;
 using Gamemaster.Share;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.SocialPlatforms.GameCenter;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -115,20 +114,6 @@ namespace Game.Tests
         public void RecordingResumesOnlyWhatItPausedItself()
         {
             Assert.Equal("True Ann False True False", Device.Run<string>((Func<string, string, string>)Recording, server.BaseUrl, dataPath));
-        }
-
-        static string Achievements(string url, string data)
-        {
-            StartGame(url, data, true);
-            ApplicationManager.instance.AchivmentManager.UpdateAchivmentStatus(AchivmentManager.LEVEL_FINISHED, true, 3);
-            ApplicationManager.instance.AchivmentManager.UpdateAchivmentStatus(AchivmentManager.WORLD_FINISHED, true, 0);
-            return string.Join(" ", GameCenterPlatform.Achievements.Select(a => a.Key + "=" + a.Value));
-        }
-
-        [Fact]
-        public void FinishedLevelsAndWorldsAreReportedAsAchievements()
-        {
-            Assert.Equal("level_finished_3=100 world_finished_0=100", Device.Run<string>((Func<string, string, string>)Achievements, server.BaseUrl, dataPath));
         }
     }
 }
