@@ -192,7 +192,9 @@ namespace Example
             var app = ApplicationManager.tryInstance;
             if (app == null) return;
             var popups = app.PopupManager.GetAllOpenedPopups();
-            Console.WriteLine("popups: " + (popups.Count == 0 ? "none" : string.Join(", ", popups.Select(p => p.name.Replace("(Clone)", "")))));
+            Popup current = app.PopupManager.CurrentPopup;
+            Console.WriteLine("popups: " + (popups.Count == 0 ? "none" : string.Join(", ", popups.Select(p => p.name.Replace("(Clone)", ""))))
+                + (current != null && !popups.Contains(current) ? " (showing " + current.name.Replace("(Clone)", "") + " over it)" : ""));
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
                 Console.WriteLine("text " + text.name + ": " + text.text);
             foreach (Toggle toggle in UnityEngine.Object.FindObjectsOfType<Toggle>())
