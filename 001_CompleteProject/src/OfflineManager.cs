@@ -174,7 +174,6 @@ public class OfflineManager : MonoBehaviour {
 		callOffline.failed -= CallOfflineFailedHandler;
 		callOffline = null;
 		
-		UserModelConst.SaveLocalConfing(result);
 		// Offline currency is credited only after the server accepts the progress.
 		MonoSingleton<ApplicationManager>.instance.DataBank.AddResourceItemByTypeId(ResourceParser.TYPE_SC, offlineModel.currency);
 		List<string> levelList = new List<string>();
@@ -188,6 +187,7 @@ public class OfflineManager : MonoBehaviour {
 		offlineModel = new OfflineModel();
 		levels.Clear();
 		levelsById.Clear();
+		ObscuredPrefs.SetString(OFFLINE_DATA_PREFS, string.Empty);
 	}
 	
 	private void CallOfflineFailedHandler(string result)
@@ -247,10 +247,6 @@ public class OfflineManager : MonoBehaviour {
 						AddElementToLevelList(key, value);
 					}
 				}
-				
-				
-				// Cleared after parsing. Until the next save, the data lives only in memory.
-				ObscuredPrefs.SetString(OFFLINE_DATA_PREFS, string.Empty);
 			}
 		}catch(Exception)
 		{
