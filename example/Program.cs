@@ -49,7 +49,7 @@ namespace Example
 
         static GameServer.Server server;
 
-        static void Do(string[] words)
+        public static void Do(string[] words)
         {
             switch (words[0])
             {
@@ -77,6 +77,10 @@ namespace Example
                     break;
                 case "draw":
                     Draw(words.Skip(1).Select(ParsePoint).ToArray());
+                    break;
+                case "swipe":
+                    UnityEngine.Object.FindObjectsOfType<ScrollRect>().First(r => r.name == words[1]).Drag(new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), 0));
+                    Player.Run(1f);
                     break;
                 case "touch":
                     UnityEngine.StandIn.Physics.Contact(GameObject.Find(words[1]), GameObject.Find(words[2]));
@@ -204,6 +208,8 @@ namespace Example
             foreach (LevelSlotController slot in UnityEngine.Object.FindObjectsOfType<LevelSlotController>())
                 Console.WriteLine("level slot " + slot.name + ": " + slot.levelNumber.text + (slot.lockView.activeSelf ? " locked" : " open")
                     + (slot.LevelThumbal.texture != null ? " thumbnail " + slot.LevelThumbal.texture.name : ""));
+            foreach (PenSlot slot in UnityEngine.Object.FindObjectsOfType<PenSlot>())
+                Console.WriteLine("pen slot " + slot.penDescription.typeId + ": " + slot.penStatus + (slot.transform.localScale.x > 1.1f ? " (selected)" : ""));
             if (Player.ActiveScene == "Game") PrintLevel();
             DataBank bank = app.DataBank;
             Console.WriteLine("coins: " + bank.getActualCurrency());

@@ -128,6 +128,14 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; }
         public Vector2 velocity { get; set; }
+
+        /// <summary>Host: the player drags the content by a distance, along the directions it scrolls.</summary>
+        public void Drag(Vector2 delta)
+        {
+            if (content == null || !isActiveAndEnabled) return;
+            content.anchoredPosition += new Vector2(horizontal ? delta.x : 0, vertical ? delta.y : 0);
+            onValueChanged.Invoke(content.anchoredPosition);
+        }
     }
 }
 
