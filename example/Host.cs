@@ -15,6 +15,8 @@ namespace Example
     public static class Host
     {
         public const string FirstScene = "Init";
+        public const string LevelEditorScene = "LevelEditor";
+        public const string TestToolsScene = "TestTools";
 
         /// <summary>
         /// Starts the game as the device would: the game pointed at the server, the first scene
@@ -29,6 +31,8 @@ namespace Example
             Player.RegisterScene(FirstScene, BuildFirstScene);
             Player.RegisterScene("Menu", BuildMenu);
             Player.RegisterScene("Game", BuildGame);
+            Player.RegisterScene(LevelEditorScene, BuildLevelEditor);
+            Player.RegisterScene(TestToolsScene, BuildTestTools);
             Player.LoadSceneNow(FirstScene);
         }
 
@@ -170,6 +174,67 @@ namespace Example
                 element.posAnchor = a;
                 return element;
             }).ToArray();
+        }
+
+        /// <summary>
+        /// The level editor's scene, as the Unity editor opens it: LevelEditorManager with the level's
+        /// container, dots, walls and theme, the LevelBuilder it builds with, the hint preview and
+        /// the thumbnail camera over a 1080x1920 canvas.
+        /// </summary>
+        static void BuildLevelEditor()
+        {
+            var camera = new GameObject("EditorCamera", typeof(Camera)).GetComponent<Camera>();
+            camera.orthographicSize = 960;
+            var canvas = new GameObject("EditorCanvas", typeof(Canvas));
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(1080, 1920);
+
+            var editor = new GameObject("LevelEditor");
+            var manager = editor.AddComponent<LevelEditorManager>();
+            var builder = manager.levelBuilder = editor.AddComponent<LevelBuilder>();
+            var walls = manager.wallController = builder.wallController = editor.AddComponent<WallController>();
+            var tutorial = manager.tutorialManger = editor.AddComponent<LevelEditorTutorialManager>();
+            var shots = editor.AddComponent<LevelEditorScreenshotManager>();
+            shots.cam = camera;
+            shots.canvas = canvas.GetComponent<Canvas>();
+
+            builder.physicsConfig = Resources.Load<PhysicsConfig>("Configs/PhysicsConfig");
+            builder.background = Child(canvas, "background", typeof(Image)).GetComponent<Image>();
+            // one container: the editor saves what it holds, those in front of the dots too
+            manager.container = builder.obstacleTransform = builder.obstacleFrontOfDotsTransform = Child(canvas, "obstacles").transform;
+            manager.dots = new[] { "dot1", "dot2" }.Select(n => (RectTransform)Child(canvas, n, typeof(Image)).transform).ToArray();
+            builder.firstDot = manager.dots[0];
+            builder.secondDot = manager.dots[1];
+            walls.canvasRect = (RectTransform)canvas.transform;
+            walls.wallTop = Wall(canvas, "wallTop", 0, 980, 0);
+            walls.wallBottom = Wall(canvas, "wallBottom", 0, -980, 0);
+            walls.wallLeft = Wall(canvas, "wallLeft", -560, 0, 90);
+            walls.wallRight = Wall(canvas, "wallRight", 560, 0, 90);
+
+            tutorial.testLine = false;   // the preview is drawn once a level with hints is loaded
+            tutorial.paths = new HintHelperModel[0];
+            tutorial.tutorialPen = Child(canvas, "tutorialPen", typeof(Image)).GetComponent<Image>();
+            tutorial.tutorialPen.gameObject.SetActive(false);
+            tutorial.lineRenderer = Child(canvas, "hintLine", typeof(FastLineRenderer)).GetComponent<FastLineRenderer>();
+            tutorial.bezierLineRenderer = Child(canvas, "hintCurve", typeof(FastLineRenderer)).GetComponent<FastLineRenderer>();
+        }
+
+        /// <summary>
+        /// A developer's scene holding the test tools: the test menu (MenuController), a line drawn
+        /// with key Z or the pointer (TestLineScript), a pyramid of blocks (PyramidMaker), the
+        /// platform objects (SystemSpecificManager) and the device support check.
+        /// </summary>
+        static void BuildTestTools()
+        {
+            var camera = new GameObject("TestCamera", typeof(Camera)).GetComponent<Camera>();
+            camera.orthographicSize = 960;
+            var tools = new GameObject("TestTools", typeof(MenuController), typeof(SystemSpecificManager), typeof(DeviceSupportInfo));
+            var line = Child(tools, "testLine", typeof(FastLineRenderer), typeof(TestLineScript)).GetComponent<TestLineScript>();
+            line.LineRenderer = line.GetComponent<FastLineRenderer>();
+            line.mainCamera = camera;
+            var pyramid = Child(tools, "pyramidMaker", typeof(PyramidMaker)).GetComponent<PyramidMaker>();
+            pyramid.physicsConfig = Resources.Load<PhysicsConfig>("Configs/PhysicsConfig");
+            pyramid.prefab = Resources.Load<GameObject>("GameplayPrefabs/Egypt/Solid/block");
+            pyramid.parent = Child(tools, "pyramid").transform;
         }
 
         static GameObject Wall(GameObject canvas, string name, float x, float y, float angle)

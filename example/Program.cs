@@ -78,6 +78,9 @@ namespace Example
                 case "draw":
                     Draw(words.Skip(1).Select(ParsePoint).ToArray());
                     break;
+                case "editor":
+                    Editor(words);
+                    break;
                 case "swipe":
                     UnityEngine.Object.FindObjectsOfType<ScrollRect>().First(r => r.name == words[1]).Drag(new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), 0));
                     Player.Run(1f);
@@ -105,6 +108,43 @@ namespace Example
             }
         }
 
+        /// <summary>
+        /// What the Unity inspector offers on the level editor's objects: load a shipped level,
+        /// print its level JSON, reload it through JSON, clean it, preview its hints, save its
+        /// thumbnail.
+        /// </summary>
+        static void Editor(string[] words)
+        {
+            GameObject editor = GameObject.Find("LevelEditor");
+            if (editor == null) throw new ArgumentException("Open the level editor first: scene " + Host.LevelEditorScene);
+            LevelEditorManager manager = editor.GetComponent<LevelEditorManager>();
+            switch (words[1])
+            {
+                case "load":
+                    manager.LoadLevel(Resources.Load<TextAsset>("Levels/" + words[2]).text);
+                    break;
+                case "json":
+                    Console.WriteLine(manager.levelString);
+                    break;
+                case "reload":
+                    manager.Reload();
+                    break;
+                case "clean":
+                    manager.CleanLevel();
+                    break;
+                case "hint":
+                    editor.GetComponent<LevelEditorTutorialManager>().DrawLine();
+                    break;
+                case "thumbnail":
+                    editor.GetComponent<LevelEditorScreenshotManager>().saveScreenToDisk(words[2]);
+                    Console.WriteLine("  saved " + Path.Combine(Application.persistentDataPath, "Level_" + words[2] + ".png"));
+                    break;
+                default:
+                    throw new ArgumentException("Unknown editor command: " + words[1]);
+            }
+            Player.Run(0.5f);
+        }
+
         static Vector2 ParsePoint(string xy)
         {
             string[] parts = xy.Split(',');
@@ -117,7 +157,7 @@ namespace Example
         /// </summary>
         public static void Draw(params Vector2[] points)
         {
-            Camera camera = GameObject.Find("GameplayCamera").GetComponent<Camera>();
+            Camera camera = (GameObject.Find("GameplayCamera") ?? GameObject.Find("TestCamera")).GetComponent<Camera>();
             foreach (Vector2 point in points)
             {
                 Input.SetPointer(camera.WorldToScreenPoint(point), true);
@@ -149,12 +189,18 @@ namespace Example
         /// <summary>The level: obstacles, dots, lines and tap dots, the pencil and the hint.</summary>
         static void PrintLevel()
         {
-            foreach (Transform t in Kids(GameObject.Find("obstacles").transform).Concat(Kids(GameObject.Find("obstaclesFrontOfDots").transform)))
+            if (Player.ActiveScene == Host.LevelEditorScene)
+            {
+                LevelEditorManager editor = GameObject.Find("LevelEditor").GetComponent<LevelEditorManager>();
+                Console.WriteLine("editing: " + (editor.levelName == "" ? "nothing" : editor.levelName + " (id " + editor.levelId + ", theme " + editor.levelTheme + ", walls " + editor.wallType + ")"));
+            }
+            foreach (Transform t in new[] { "obstacles", "obstaclesFrontOfDots" }.Select(GameObject.Find).Where(g => g != null).SelectMany(g => Kids(g.transform)))
                 Console.WriteLine("obstacle " + t.name.Replace("(Clone)", "") + ": at " + Xy(((RectTransform)t).anchoredPosition) + " size " + Xy(((RectTransform)t).sizeDelta)
                     + (t.GetComponents<Collider2D>().Any(c => c.enabled) ? ", " + Colliders(t.gameObject) : "") + (t.GetComponent<Rigidbody2D>() != null && !t.GetComponent<Rigidbody2D>().isKinematic ? ", dynamic" : "")
                     + (t.GetComponent<Graphic>() != null && !t.GetComponent<Graphic>().enabled ? ", faded" : ""));
             foreach (DotController dot in UnityEngine.Object.FindObjectsOfType<DotController>())
                 Console.WriteLine("dot " + dot.name + ": at " + Xy(((RectTransform)dot.transform).anchoredPosition) + (dot.GetComponent<Rigidbody2D>().isKinematic ? "" : ", running"));
+            if (Player.ActiveScene != "Game") return;
             var lines = Kids(GameObject.Find("lines").transform).Where(t => t.gameObject.activeSelf && t.GetComponent<FastLineRenderer>().Points.Count > 0).ToList();
             foreach (Transform line in lines)
             {
@@ -210,7 +256,14 @@ namespace Example
                     + (slot.LevelThumbal.texture != null ? " thumbnail " + slot.LevelThumbal.texture.name : ""));
             foreach (PenSlot slot in UnityEngine.Object.FindObjectsOfType<PenSlot>())
                 Console.WriteLine("pen slot " + slot.penDescription.typeId + ": " + slot.penStatus + (slot.transform.localScale.x > 1.1f ? " (selected)" : ""));
-            if (Player.ActiveScene == "Game") PrintLevel();
+            if (Player.ActiveScene == "Game" || Player.ActiveScene == Host.LevelEditorScene) PrintLevel();
+            if (Player.ActiveScene == Host.TestToolsScene)
+                Console.WriteLine("test line: " + GameObject.Find("testLine").GetComponent<FastLineRenderer>().Points.Count + " points, pyramid: "
+                    + GameObject.Find("pyramid").transform.childCount + " blocks, platform objects: " + string.Join(" ", Kids(GameObject.Find("TestTools").transform).Where(t => t.gameObject.activeSelf).Select(t => t.name)));
+            foreach (Gamemaster.Share.SharedItem shared in Gamemaster.Share.NativeShare.Shared)
+                Console.WriteLine("shared: " + (shared.app ?? "share sheet") + " " + shared.text + " " + shared.url + (shared.imagePath != null ? " with an image" : ""));
+            foreach (string url in Application.OpenedUrls)
+                Console.WriteLine("opened: " + url);
             DataBank bank = app.DataBank;
             Console.WriteLine("coins: " + bank.getActualCurrency());
             Console.WriteLine("pen: " + DataBank.userModel.ActivePen);

@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Gamemaster.Share;
+using UnityHelpers;
 
 /// <summary>
 /// Shares the game through the device's share sheet: an image with a message, or a post to
@@ -8,6 +9,18 @@ using Gamemaster.Share;
 /// </summary>
 public class ShareManager : MonoBehaviour
 {
+    /// <summary>Shares the last level screenshot.</summary>
+    public void ShareImage()
+    {
+        ShareImage2(MonoSingleton<ApplicationManager>.instance.GetScreenshotsManager.shareTexture);
+    }
+
+    /// <summary>There is no Facebook sign-in in the game: this opens its Facebook page.</summary>
+    public void FBLogin()
+    {
+        Application.OpenURL(GameConst.facebookURL);
+    }
+
     public void ShareImage2(Texture2D image, string message = null)
     {
         NativeShare.Share(null, message, GameConst.shareURL, SaveImage(image));

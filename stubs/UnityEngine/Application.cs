@@ -51,6 +51,12 @@ namespace UnityEngine
         public static string deviceModel { get { return "Stand-in device"; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
         public static int systemMemorySize { get { return 4096; } }
+        public static int maxTextureSize { get { return 8192; } }
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
     }
 
     public static class Network

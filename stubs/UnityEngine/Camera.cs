@@ -41,6 +41,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public void Release() { }
+        public bool Create() { return true; }
     }
 
     public static class Graphics
