@@ -44,6 +44,8 @@ namespace Example
                 }
                 if (Player.QuitRequested) Console.WriteLine("The game quit.");
             }
+            // as the device ends the app: the game log's writer thread does not end on its own
+            Environment.Exit(0);
             return 0;
         }
 
@@ -88,6 +90,9 @@ namespace Example
                 case "touch":
                     UnityEngine.StandIn.Physics.Contact(GameObject.Find(words[1]), GameObject.Find(words[2]));
                     Player.Run(1f);
+                    break;
+                case "log":
+                    Log(string.Join(" ", words.Skip(1)));
                     break;
                 case "login":
                     server.LoginElsewhere();
@@ -143,6 +148,17 @@ namespace Example
                     throw new ArgumentException("Unknown editor command: " + words[1]);
             }
             Player.Run(0.5f);
+        }
+
+        static readonly Garravel.TaggedGameLog exampleLog = new Garravel.TaggedGameLog("example");
+
+        /// <summary>The Garravel game log in use: a tagged entry, written out at once.</summary>
+        static void Log(string message)
+        {
+            exampleLog.Log(message);
+            exampleLog.Log(Garravel.LogPriority.Warning, "{0} characters", message.Length);
+            Garravel.GameLog.Synchronize();
+            Console.WriteLine("  logged to " + Garravel.GameLogConstants.SharedLogPath);
         }
 
         static Vector2 ParsePoint(string xy)

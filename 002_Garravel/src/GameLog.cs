@@ -395,6 +395,15 @@ namespace Garravel
 				{
 				}
 			}
+			try
+			{
+				// Flushed before the worker can signal completion, so Synchronize returns only once
+				// the entries are in the file.
+				stream.Flush();
+			}
+			catch (Exception)
+			{
+			}
 		}
 
 		private static void HandleUnityLog(string message, string stacktrace, LogType logtype)

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Garravel
+{
+	/// <summary>
+	/// Passes every message of Unity's console log on to the handlers registered here.
+	/// </summary>
+	public static class ConsoleLogPropagator
+	{
+		public static void Register(Application.LogCallback handler)
+		{
+			Application.logMessageReceived += handler;
+		}
+
+		public static void Unregister(Application.LogCallback handler)
+		{
+			Application.logMessageReceived -= handler;
+		}
+	}
+}
