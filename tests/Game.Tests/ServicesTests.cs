@@ -96,24 +96,32 @@ namespace Game.Tests
         static string Recording(string url, string data)
         {
             StartGame(url, data, true);
-            VideoRecordingManager recorder = ApplicationManager.instance.VideoRecordingManager;
+            Tap("settingsButton");
+            Tap("videoRecordingToggleButton");
+            Tap("closeButton");
             DataBank.userModel.UserName = "Ann";
-            recorder.StartRecording();
+            Tap("playButton");
+            Tap("world0/playButton");
+            Tap("slot1/playButton");
+            string seen = Everyplay.IsRecording() + " " + Everyplay.Metadata["username"];
+            VideoRecordingManager recorder = ApplicationManager.instance.VideoRecordingManager;
             recorder.PauseRecording(true);
-            string seen = Everyplay.IsPaused() + " " + Everyplay.Metadata["username"];
+            seen += " " + Everyplay.IsPaused();
             recorder.PauseRecording(false);
             seen += " " + Everyplay.IsPaused();
             Everyplay.PauseRecording();
             recorder.PauseRecording(false);
             seen += " " + Everyplay.IsPaused();
-            recorder.StopRecording();
-            return seen + " " + Everyplay.IsRecording();
+            Example.Program.Draw(new Vector2(-200, -800), new Vector2(200, -800));
+            UnityEngine.StandIn.Physics.Contact(GameObject.Find("dot1"), GameObject.Find("dot2"));
+            Player.Run(3f);
+            return seen + ", after the level " + Everyplay.IsRecording();
         }
 
         [Fact]
-        public void RecordingResumesOnlyWhatItPausedItself()
+        public void AChosenRecordingRecordsTheLevelAndResumesOnlyWhatItPausedItself()
         {
-            Assert.Equal("True Ann False True False", Device.Run<string>((Func<string, string, string>)Recording, server.BaseUrl, dataPath));
+            Assert.Equal("True Ann True False True, after the level False", Device.Run<string>((Func<string, string, string>)Recording, server.BaseUrl, dataPath));
         }
     }
 }
