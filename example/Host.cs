@@ -138,11 +138,7 @@ namespace Example
 
             builder.wallController = walls;
             builder.physicsConfig = draw.physicsConfig = physics.physicsConfig = config;
-            walls.canvasRect = (RectTransform)canvas.transform;
-            walls.wallTop = Wall(canvas, "wallTop", 0, 980, 0);
-            walls.wallBottom = Wall(canvas, "wallBottom", 0, -980, 0);
-            walls.wallLeft = Wall(canvas, "wallLeft", -560, 0, 90);
-            walls.wallRight = Wall(canvas, "wallRight", 560, 0, 90);
+            Walls(walls, canvas);
 
             draw.lineContainer = pool.lineContainer = lines.transform;
             draw.dotLineContainer = tapDots;
@@ -204,11 +200,7 @@ namespace Example
             manager.dots = new[] { "dot1", "dot2" }.Select(n => (RectTransform)Child(canvas, n, typeof(Image)).transform).ToArray();
             builder.firstDot = manager.dots[0];
             builder.secondDot = manager.dots[1];
-            walls.canvasRect = (RectTransform)canvas.transform;
-            walls.wallTop = Wall(canvas, "wallTop", 0, 980, 0);
-            walls.wallBottom = Wall(canvas, "wallBottom", 0, -980, 0);
-            walls.wallLeft = Wall(canvas, "wallLeft", -560, 0, 90);
-            walls.wallRight = Wall(canvas, "wallRight", 560, 0, 90);
+            Walls(walls, canvas);
 
             tutorial.testLine = false;   // the preview is drawn once a level with hints is loaded
             tutorial.paths = new HintHelperModel[0];
@@ -235,6 +227,16 @@ namespace Example
             pyramid.physicsConfig = Resources.Load<PhysicsConfig>("Configs/PhysicsConfig");
             pyramid.prefab = Resources.Load<GameObject>("GameplayPrefabs/Egypt/Solid/block");
             pyramid.parent = Child(tools, "pyramid").transform;
+        }
+
+        /// <summary>The four walls round the 1080x1920 canvas, the side ones turned upright.</summary>
+        static void Walls(WallController walls, GameObject canvas)
+        {
+            walls.canvasRect = (RectTransform)canvas.transform;
+            walls.wallTop = Wall(canvas, "wallTop", 0, 980, 0);
+            walls.wallBottom = Wall(canvas, "wallBottom", 0, -980, 0);
+            walls.wallLeft = Wall(canvas, "wallLeft", -560, 0, 90);
+            walls.wallRight = Wall(canvas, "wallRight", 560, 0, 90);
         }
 
         static GameObject Wall(GameObject canvas, string name, float x, float y, float angle)

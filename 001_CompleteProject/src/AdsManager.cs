@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Garravel;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -23,11 +24,7 @@ public class AdsManager : MonoBehaviour
 
 	void Awake()
 	{
-		unityAdsManager = GetComponent<UnityAdsManager>();
-		if (unityAdsManager == null)
-		{
-			unityAdsManager = gameObject.AddComponent<UnityAdsManager>();
-		}
+		unityAdsManager = gameObject.SafeComponent<UnityAdsManager>();
 	}
 
 	public void ShowInterstitial(AD_TYPE type, bool force = false)

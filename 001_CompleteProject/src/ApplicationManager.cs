@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityHelpers;
+using Garravel;
 
 /// <summary>
 /// The start: lives on "-GameManagers", which stays across scenes. It creates or finds the managers,
@@ -52,8 +53,7 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 
     private T Manager<T>() where T : Component
     {
-        T manager = GetComponent<T>();
-        return manager != null ? manager : gameObject.AddComponent<T>();
+        return gameObject.SafeComponent<T>();
     }
 
     void Start()
