@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Garravel;
 using UnityEngine;
 
@@ -28,21 +29,8 @@ public class RasterizedMeshColliderMaker : LineMeshColliderMaker
 			caps.Add(Cap(colliderEndConfig, linePoints[count - 1] + endDirect * radius, endDirect, radius));
 		}
 
-		Vector2 min = linePoints[0];
-		Vector2 max = linePoints[0];
-		foreach (Vector3 point in linePoints)
-		{
-			min = Vector2.Min(min, point);
-			max = Vector2.Max(max, point);
-		}
-		foreach (Vector2[] cap in caps)
-		{
-			foreach (Vector2 point in cap)
-			{
-				min = Vector2.Min(min, point);
-				max = Vector2.Max(max, point);
-			}
-		}
+		Vector2 min, max;
+		Extent(linePoints.Select(p => (Vector2)p).Concat(caps.SelectMany(cap => cap)), out min, out max);
 		// One empty pixel all round, so every outline can be walked around.
 		Vector2 origin = min - Vector2.one * (radius + pixel);
 		int width = Mathf.CeilToInt((max.x - min.x + 2 * radius) / pixel) + 3;
@@ -61,12 +49,8 @@ public class RasterizedMeshColliderMaker : LineMeshColliderMaker
 		{
 			if (cap.Length > 2)
 			{
-				Vector2 capMin = cap[0], capMax = cap[0];
-				foreach (Vector2 point in cap)
-				{
-					capMin = Vector2.Min(capMin, point);
-					capMax = Vector2.Max(capMax, point);
-				}
+				Vector2 capMin, capMax;
+				Extent(cap, out capMin, out capMax);
 				RenderShape(origin, pixel, capMin, capMax, p => Inside(cap, p));
 			}
 		}
@@ -93,6 +77,17 @@ public class RasterizedMeshColliderMaker : LineMeshColliderMaker
 			points[i] = matrix.MultiplyPoint(config[i]);
 		}
 		return points;
+	}
+
+	private static void Extent(IEnumerable<Vector2> points, out Vector2 min, out Vector2 max)
+	{
+		min = Vector2.one * float.MaxValue;
+		max = Vector2.one * float.MinValue;
+		foreach (Vector2 point in points)
+		{
+			min = Vector2.Min(min, point);
+			max = Vector2.Max(max, point);
+		}
 	}
 
 	private void RenderShape(Vector2 origin, float pixel, Vector2 from, Vector2 to, System.Func<Vector2, bool> covers)
