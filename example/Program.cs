@@ -216,6 +216,8 @@ namespace Example
                     + (t.GetComponent<Graphic>() != null && !t.GetComponent<Graphic>().enabled ? ", faded" : ""));
             foreach (DotController dot in UnityEngine.Object.FindObjectsOfType<DotController>())
                 Console.WriteLine("dot " + dot.name + ": at " + Xy(((RectTransform)dot.transform).anchoredPosition) + (dot.GetComponent<Rigidbody2D>().isKinematic ? "" : ", running"));
+            if (GameObject.Find("tutorialPen") != null && Player.ActiveScene == Host.LevelEditorScene)
+                Console.WriteLine("hint: shown, " + string.Join(", ", new[] { "hintLine", "hintCurve" }.Select(n => n + " " + GameObject.Find(n).GetComponent<FastLineRenderer>().Points.Count + " points")));
             if (Player.ActiveScene != "Game") return;
             var lines = Kids(GameObject.Find("lines").transform).Where(t => t.gameObject.activeSelf && t.GetComponent<FastLineRenderer>().Points.Count > 0).ToList();
             foreach (Transform line in lines)
@@ -232,12 +234,15 @@ namespace Example
         }
 
         /// <summary>
-        /// A tap on the active Button or Toggle of that name, or of that path's end such as
-        /// "world1/playButton"; on a Dropdown, the choice of the option with that text.
+        /// A tap on the active Button or Toggle of that name, or of that name under a parent's such
+        /// as "world1/playButton"; on a Dropdown, the choice of the option with that text. The finger
+        /// reaches the popup shown on top first.
         /// </summary>
         public static void Tap(string name, string option = "")
         {
-            foreach (Selectable target in UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => PathOf(s.transform).EndsWith("/" + name)))
+            Popup shown = ApplicationManager.tryInstance != null ? ApplicationManager.tryInstance.PopupManager.CurrentPopup : null;
+            foreach (Selectable target in UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => Named(s.transform, name))
+                .OrderBy(s => shown != null && s.transform.IsChildOf(shown.transform) ? 0 : 1))
             {
                 bool tapped = target is Button ? ((Button)target).Tap() : target is Toggle ? ((Toggle)target).Tap()
                     : target is Dropdown && ((Dropdown)target).Tap(option);
@@ -249,6 +254,39 @@ namespace Example
         static string PathOf(Transform t)
         {
             return t == null ? "" : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>The object's name, with the names of parents above it before it, such as "slot2/playButton".</summary>
+        static bool Named(Transform t, string name)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(PathOf(t), "/" + string.Join("/(.*/)?", name.Split('/').Select(System.Text.RegularExpressions.Regex.Escape)) + "$");
+        }
+
+        static int soundsShown;
+        static string musicShown = "none";
+
+        /// <summary>
+        /// What the service stand-ins did: the ads shown, the recorder's state, the achievements,
+        /// and since the last screen the theme music's change and the sounds played.
+        /// </summary>
+        static void PrintServices()
+        {
+            if (UnityEngine.Advertisements.StandInAds.Shown.Count > 0)
+                Console.WriteLine("ads shown: " + string.Join(", ", UnityEngine.Advertisements.StandInAds.Shown));
+            if (Everyplay.Recordings > 0 || Everyplay.SharingModalShown > 0)
+                Console.WriteLine("recording: " + (!Everyplay.IsRecording() ? "stopped" : Everyplay.IsPaused() ? "paused" : "recording") + ", "
+                    + Everyplay.Recordings + " started, sharing screen opened " + Everyplay.SharingModalShown + " times");
+            if (UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform.Achievements.Count > 0)
+                Console.WriteLine("achievements: " + string.Join(", ", UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform.Achievements.Select(a => a.Key + " " + a.Value + "%")));
+            AudioSource music = ThemeMusic.instance.GetComponent<AudioSource>();
+            string playing = music.isPlaying ? music.clip.name + " at volume " + Math.Round(music.volume, 2) : "none";
+            if (playing != musicShown)
+                Console.WriteLine("music: " + playing);
+            musicShown = playing;
+            var sounds = UnityEngine.StandIn.Audio.Played.Skip(soundsShown).Where(p => p.Key != music.clip?.name).ToList();
+            soundsShown = UnityEngine.StandIn.Audio.Played.Count;
+            if (sounds.Count > 0)
+                Console.WriteLine("sounds played: " + string.Join(", ", sounds.GroupBy(p => p.Key + " at " + Math.Round(p.Value, 2)).Select(g => g.Key + (g.Count() > 1 ? " x " + g.Count() : ""))));
         }
 
         /// <summary>The scene, the open popups, the visible texts and the player's coins and progress.</summary>
@@ -280,6 +318,7 @@ namespace Example
                 Console.WriteLine("shared: " + (shared.app ?? "share sheet") + " " + shared.text + " " + shared.url + (shared.imagePath != null ? " with an image" : ""));
             foreach (string url in Application.OpenedUrls)
                 Console.WriteLine("opened: " + url);
+            PrintServices();
             DataBank bank = app.DataBank;
             Console.WriteLine("coins: " + bank.getActualCurrency());
             Console.WriteLine("pen: " + DataBank.userModel.ActivePen);

@@ -39,15 +39,18 @@ namespace Game.Tests
             StartGame(url, data, true);
             Tap("playButton");
             Tap(world + "/playButton");
-            return MainMenuController.currentWorldIndex + ": " + Slots();
+            string shown = MainMenuController.currentWorldIndex + ": " + Slots();
+            Assert.Throws<ArgumentException>(() => Tap("slot2/playButton"));
+            Player.Run(1f);
+            return shown + ", " + Player.ActiveScene + " " + MainMenuController.lastScreen;
         }
 
         [Fact]
-        public void AWorldSlotOpensThatWorldsLevelsLockedButTheCurrentOne()
+        public void AWorldSlotOpensThatWorldsLevelsLockedButTheCurrentOneAndALockedOneStaysShut()
         {
             var levels = (Func<string, string, string, string>)WorldLevels;
-            Assert.Equal("0: 1 2L 3L 4L", Device.Run<string>(levels, server.BaseUrl, dataPath, "world0"));
-            Assert.Equal("1: 5L 6L 7L", Device.Run<string>(levels, server.BaseUrl, dataPath, "world1"));
+            Assert.Equal("0: 1 2L 3L 4L, Menu LEVEL_SELECTOR", Device.Run<string>(levels, server.BaseUrl, dataPath, "world0"));
+            Assert.Equal("1: 5L 6L 7L, Menu LEVEL_SELECTOR", Device.Run<string>(levels, server.BaseUrl, dataPath, "world1"));
         }
 
         static string PlayAndComeBack(string url, string data)

@@ -18,7 +18,7 @@ namespace Game.Tests
         }
 
         /// <summary>A line, then the dots meet; the result popup is given time to open.</summary>
-        static void Win()
+        internal static void Win()
         {
             Line();
             Physics.Contact(GameObject.Find("dot1"), GameObject.Find("dot2"));
@@ -88,6 +88,7 @@ namespace Game.Tests
         static string Lose(string url, string data)
         {
             StartGame(url, data, true);
+            CheatManager.Test();
             Tap("playButton");
             Tap("world0/playButton");
             Tap("slot2/playButton");

@@ -34,11 +34,26 @@ namespace Game.Tests
         static string Pens(string url, string data)
         {
             StartGame(url, data, true);
+            Tap("playButton");
+            Tap("world0/playButton");
+            Tap("slot1/playButton");
+            ResultTests.Win();
+            Tap("nextButton");
+            ResultTests.Win();
+            Tap("nextButton");
+            Tap("exitButton");
             OpenPens(0);
             string states = Slots() + ", " + Text("infoLabel");
             Program.Do(new[] { "swipe", "list", "-900" });
             states += ", " + Text("infoLabel");
             Program.Do(new[] { "swipe", "list", "600" });
+            Player.Online = false;
+            Tap("buyBySoft");
+            Player.Run(1f);
+            states += ", " + ApplicationManager.instance.PopupManager.CurrentPopup.name + " " + Text("errorMessage");
+            Tap("ErrorPopup(Clone)/closeButton");
+            Player.Run(1f);
+            Player.Online = true;
             Tap("buyBySoft");
             Player.Run(1f);
             states += ", " + Slots() + " " + Bank.getActualCurrency() + " " + DataBank.userModel.ActivePen;
@@ -50,8 +65,6 @@ namespace Game.Tests
             Tap("useButton");
             Player.Run(1f);
             Tap("closeButton");
-            Tap("playButton");
-            Tap("world0/playButton");
             Tap("slot1/playButton");
             Program.Draw(new Vector2(-200, -800), new Vector2(200, -800));
             var line = UnityEngine.Object.FindObjectsOfType<FastLineRendererController>().Single(l => l.GetComponents<Collider2D>().Length > 0);
@@ -59,12 +72,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThePenListShowsEachPensStateABoughtPenIsUsedAndTheNextLevelDrawsWithIt()
+        public void ThePenListShowsEachPensStateOfflineBuyingShowsAnErrorABoughtPenIsUsedAndTheNextLevelDrawsWithIt()
         {
             Assert.Equal("pen01:CURRENT pen02:BUY pen03:BUY pen04:LOCK, You are using this pen., Finish 3 levels to unlock this pen.,"
-                + " pen01:UNLOCK pen02:CURRENT pen03:BUY pen04:LOCK 50 pen02, pen01:CURRENT pen02:UNLOCK pen03:BUY pen04:LOCK pen01, drawn 16 line_02",
+                + " ErrorPopup(Clone) No connection. Please check your internet connection and try again.,"
+                + " pen01:UNLOCK pen02:CURRENT pen03:BUY pen04:LOCK 0 pen02, pen01:CURRENT pen02:UNLOCK pen03:BUY pen04:LOCK pen01, drawn 16 line_02",
                 Device.Run<string>((Func<string, string, string>)Pens, server.BaseUrl, dataPath));
-            Assert.Equal(50, server.Coins);
+            Assert.Equal(0, server.Coins);
             Assert.Equal("pen02", server.ActivePen);
             Assert.Equal(new[] { "pen01", "pen02" }, server.OwnedPens.OrderBy(p => p));
         }
@@ -73,26 +87,18 @@ namespace Game.Tests
         {
             StartGame(url, data, true);
             OpenPens(1);
-            Player.Online = false;
             Tap("buyBySoft");
             Player.Run(1f);
-            string shown = ApplicationManager.instance.PopupManager.CurrentPopup.name + " " + Text("errorMessage");
-            Tap("ErrorPopup(Clone)/closeButton");
-            Player.Run(1f);
-            Player.Online = true;
-            Bank.AddResourceItemByTypeId(ResourceParser.TYPE_SC, -60);
-            Tap("buyBySoft");
-            Player.Run(1f);
-            shown += ", " + ApplicationManager.instance.PopupManager.CurrentPopup.name;
+            string shown = ApplicationManager.instance.PopupManager.CurrentPopup.name;
             Tap("doubleCoinsButton");
             Player.Run(3f);
             return shown + " " + Bank.getActualCurrency();
         }
 
         [Fact]
-        public void TooFewCoinsOpenTheNotEnoughPopupWithCoinsForAVideoAndNoNetworkAnError()
+        public void ANewPlayersCoinsAreTooFewForTheCrayonTheNotEnoughPopupGivesCoinsForAVideo()
         {
-            Assert.Equal("ErrorPopup(Clone) No connection. Please check your internet connection and try again., NotEnoughPopup(Clone) 45",
+            Assert.Equal("NotEnoughPopup(Clone) 105",
                 Device.Run<string>((Func<string, string, string>)Short, server.BaseUrl, dataPath));
         }
 
@@ -154,7 +160,7 @@ namespace Game.Tests
         [Fact]
         public void PurchaseCodesFollowCostTimesAmountUnlockRequirementsWithOfflineFinishesStoreAndNetwork()
         {
-            Assert.Equal("1 4 3 6 0 0 5", Device.Run<string>((Func<string, string, string>)Codes, server.BaseUrl, dataPath));
+            Assert.Equal("1 4 3 6 3 0 3", Device.Run<string>((Func<string, string, string>)Codes, server.BaseUrl, dataPath));
         }
     }
 }
