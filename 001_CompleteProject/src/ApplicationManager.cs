@@ -10,7 +10,9 @@ using Garravel;
 /// </summary>
 public class ApplicationManager : MonoSingleton<ApplicationManager>
 {
-    /// <summary>Set once the managers exist; a scene opened on its own (as in the editor) runs without them.</summary>
+    /// <summary>
+    /// Set once the managers exist; a scene opened on its own (as in the editor) runs without them.
+    /// </summary>
     public static bool InitApplication { get; private set; }
 
     public GameObject waitCanvas;
@@ -28,8 +30,6 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
     public VideoRecordingManager VideoRecordingManager { get; private set; }
     public AdsManager AdsManager { get; private set; }
     public AchivmentManager AchivmentManager { get; private set; }
-    public SoundManager SoundManager { get; private set; }
-    public ThemeMusic ThemeMusic { get; private set; }
 
     public override void Init()
     {
@@ -46,8 +46,8 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         VideoRecordingManager = Manager<VideoRecordingManager>();
         AdsManager = Manager<AdsManager>();
         AchivmentManager = Manager<AchivmentManager>();
-        SoundManager = Manager<SoundManager>();
-        ThemeMusic = Manager<ThemeMusic>();
+        Manager<SoundManager>();
+        Manager<ThemeMusic>();
         InitApplication = true;
     }
 

@@ -8,8 +8,6 @@ public interface IPopupShadowTweenProvider
 {
     void Initialize(GameObject shadow);
 
-    void Cleanup();
-
     void Show(Action onComplete);
 
     void Hide(Action onComplete = null);

@@ -1,16 +1,7 @@
-using System;
-using UnityEngine;
-
 /// <summary>
-/// Moves a popup in and out; onComplete runs when the move has ended.
+/// Moves a popup in and out; PopupManager sets it up before the first popup.
 /// </summary>
 public interface IPopupTweenProvider
 {
     void Initialize();
-
-    void Cleanup();
-
-    void MoveIn(GameObject popupGameObject, Action onComplete);
-
-    void MoveOut(GameObject popupGameObject, Action onComplete);
 }

@@ -8,8 +8,8 @@ public class LoadAssetBundlesTask : MonoBehaviour, ITask
 {
     public AssetBundleManager assetBundleManager;
 
-    public event TaskDelegate complete;
-    public event TaskDelegate fail;
+    public event TaskManager.OnTaskManagerDelegate complete;
+    public event TaskManager.OnTaskManagerDelegate fail;
 
     public void Execute()
     {

@@ -67,7 +67,9 @@ public class RasterizedMeshColliderMaker : LineMeshColliderMaker
 		CreateColliders(loops, material, radius);
 	}
 
-	/// <summary>A cap's outline placed at the line's end, facing along it, as LineMeshColliderMaker places it.</summary>
+	/// <summary>
+	/// A cap's outline placed at the line's end, facing along it, as LineMeshColliderMaker places it.
+	/// </summary>
 	private static Vector2[] Cap(List<Vector2> config, Vector3 position, Vector3 direction, float radius)
 	{
 		Matrix4x4 matrix = Matrix4x4.TRS(position, Quaternion.Euler(0, 0, direction.Angle2() + 90), new Vector3(1, -1, 1) * 0.02f * radius);

@@ -9,8 +9,8 @@ public class SceneChangeTask : MonoBehaviour, ITask
 {
     public string sceneName;
 
-    public event TaskDelegate complete;
-    public event TaskDelegate fail;
+    public event TaskManager.OnTaskManagerDelegate complete;
+    public event TaskManager.OnTaskManagerDelegate fail;
 
     public void Execute()
     {

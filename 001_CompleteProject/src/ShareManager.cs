@@ -9,13 +9,17 @@ using UnityHelpers;
 /// </summary>
 public class ShareManager : MonoBehaviour
 {
-    /// <summary>Shares the last level screenshot.</summary>
+    /// <summary>
+    /// Shares the last level screenshot.
+    /// </summary>
     public void ShareImage()
     {
         ShareImage2(MonoSingleton<ApplicationManager>.instance.GetScreenshotsManager.shareTexture);
     }
 
-    /// <summary>There is no Facebook sign-in in the game: this opens its Facebook page.</summary>
+    /// <summary>
+    /// There is no Facebook sign-in in the game: this opens its Facebook page.
+    /// </summary>
     public void FBLogin()
     {
         Application.OpenURL(GameConst.facebookURL);

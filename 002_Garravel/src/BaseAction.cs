@@ -28,14 +28,18 @@ namespace Garravel
 			IsDone = true;
 		}
 
-		/// <summary>Prepares a run on the target (a sequence begins each part when it is reached).</summary>
+		/// <summary>
+		/// Prepares a run on the target (a sequence begins each part when it is reached).
+		/// </summary>
 		public virtual void Begin(GameObject target)
 		{
 			this.target = target;
 			IsDone = false;
 		}
 
-		/// <summary>Advances by dt seconds; returns the time left over once done, else a negative value.</summary>
+		/// <summary>
+		/// Advances by dt seconds; returns the time left over once done, else a negative value.
+		/// </summary>
 		public abstract float Step(float dt);
 	}
 
@@ -77,12 +81,16 @@ namespace Garravel
 		protected internal abstract void Update(float t);
 	}
 
-	/// <summary>Holds the action it started, so starting another or cancelling stops the old one.</summary>
+	/// <summary>
+	/// Holds the action it started, so starting another or cancelling stops the old one.
+	/// </summary>
 	public struct ActionHolder
 	{
 		private BaseAction action;
 
-		/// <summary>Holds an action already started.</summary>
+		/// <summary>
+		/// Holds an action already started.
+		/// </summary>
 		public ActionHolder(BaseAction action)
 		{
 			this.action = action;
@@ -121,7 +129,9 @@ namespace Garravel
 		}
 	}
 
-	/// <summary>Steps the actions started on its game object, with the game's frame time.</summary>
+	/// <summary>
+	/// Steps the actions started on its game object, with the game's frame time.
+	/// </summary>
 	public class ActionRunner : MonoBehaviour
 	{
 		private readonly List<BaseAction> actions = new List<BaseAction>();

@@ -2,7 +2,9 @@ using System;
 
 namespace Garravel
 {
-	/// <summary>Calls a method once, when a sequence reaches it; it takes no time.</summary>
+	/// <summary>
+	/// Calls a method once, when a sequence reaches it; it takes no time.
+	/// </summary>
 	public class Call : FiniteTimeAction
 	{
 		private Action action;

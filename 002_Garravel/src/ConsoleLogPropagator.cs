@@ -11,10 +11,5 @@ namespace Garravel
 		{
 			Application.logMessageReceived += handler;
 		}
-
-		public static void Unregister(Application.LogCallback handler)
-		{
-			Application.logMessageReceived -= handler;
-		}
 	}
 }

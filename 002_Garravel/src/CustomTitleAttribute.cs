@@ -7,13 +7,8 @@ namespace Garravel
 	/// </summary>
 	public class CustomTitleAttribute : PropertyAttribute
 	{
-		public readonly string customTitle;
-		public readonly string customTooltip;
-
 		public CustomTitleAttribute(string customTitle, string customTooltip)
 		{
-			this.customTitle = customTitle;
-			this.customTooltip = customTooltip;
 		}
 	}
 }

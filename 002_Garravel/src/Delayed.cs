@@ -5,8 +5,7 @@ using UnityEngine;
 namespace Garravel
 {
 	/// <summary>
-	/// Calls a method after a delay in game seconds: run by the target object when one is given (so
-	/// nothing is called once it is destroyed), else by an object kept across scenes.
+	/// Calls a method after a delay in game seconds, run by an object kept across scenes.
 	/// </summary>
 	public class Delayed : MonoBehaviour
 	{
@@ -14,11 +13,6 @@ namespace Garravel
 
 		public static void Call(float delay, Action callback, GameObject target = null)
 		{
-			if (target != null)
-			{
-				target.SafeComponent<Delayed>().StartCoroutine(CallAfter(delay, callback));
-				return;
-			}
 			if (runner == null)
 			{
 				GameObject runnerObject = new GameObject("-Delayed");

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Garravel
 {
-	/// <summary>Runs an action with its time bent by an easing curve from 0 to 1.</summary>
+	/// <summary>
+	/// Runs an action with its time bent by an easing curve from 0 to 1.
+	/// </summary>
 	public abstract class EaseAction : FiniteTimeAction
 	{
 		protected FiniteTimeAction action;
@@ -21,7 +23,9 @@ namespace Garravel
 		protected abstract float Curve(float t);
 	}
 
-	/// <summary>Fast at the start, slowing to the end (a quarter sine).</summary>
+	/// <summary>
+	/// Fast at the start, slowing to the end (a quarter sine).
+	/// </summary>
 	public class EaseSine01Convex : EaseAction
 	{
 		public static EaseSine01Convex Get(FiniteTimeAction action)
@@ -35,7 +39,9 @@ namespace Garravel
 		}
 	}
 
-	/// <summary>Slow at the start, fast at the end.</summary>
+	/// <summary>
+	/// Slow at the start, fast at the end.
+	/// </summary>
 	public class EaseSine01Concave : EaseAction
 	{
 		public static EaseSine01Concave Get(FiniteTimeAction action)
@@ -49,7 +55,9 @@ namespace Garravel
 		}
 	}
 
-	/// <summary>Slow at both ends (a half cosine).</summary>
+	/// <summary>
+	/// Slow at both ends (a half cosine).
+	/// </summary>
 	public class EaseSineInOut : EaseAction
 	{
 		public static EaseSineInOut Get(FiniteTimeAction action)

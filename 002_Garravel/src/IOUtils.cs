@@ -17,7 +17,9 @@ namespace Garravel
 			}
 		}
 
-		/// <summary>The files matching the pattern, none when the folder does not exist.</summary>
+		/// <summary>
+		/// The files matching the pattern, none when the folder does not exist.
+		/// </summary>
 		public static string[] SafeGetDirectoryFiles(string path, string searchPattern, bool recursive)
 		{
 			if (!Directory.Exists(path))
@@ -27,7 +29,9 @@ namespace Garravel
 			return Directory.GetFiles(path, searchPattern, recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
 		}
 
-		/// <summary>Deletes all but the newest files (by last write time) beyond the given count.</summary>
+		/// <summary>
+		/// Deletes all but the newest files (by last write time) beyond the given count.
+		/// </summary>
 		public static void LimitFilesToLatest(string[] files, int count)
 		{
 			foreach (string file in files.OrderByDescending(f => File.GetLastWriteTimeUtc(f)).Skip(count))

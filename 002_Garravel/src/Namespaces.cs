@@ -2,15 +2,15 @@
 // namespace holds only this marker so that those imports resolve.
 namespace Garravel.Helpers
 {
-    internal static class NamespaceMarker { }
+	internal static class NamespaceMarker { }
 }
 
 namespace Garravel.Components.Command
 {
-    internal static class NamespaceMarker { }
+	internal static class NamespaceMarker { }
 }
 
 namespace GarravelEditor
 {
-    internal static class NamespaceMarker { }
+	internal static class NamespaceMarker { }
 }

@@ -1,12 +1,10 @@
 namespace Garravel
 {
-    /// <summary>
-    /// The PopupManager shows a lower value first; popups of one priority keep their queue order.
-    /// </summary>
-    public enum PopupPriority
-    {
-        High,
-        Normal,
-        Low
-    }
+	/// <summary>
+	/// The PopupManager shows a lower value first; popups of one priority keep their queue order.
+	/// </summary>
+	public enum PopupPriority
+	{
+		Normal
+	}
 }

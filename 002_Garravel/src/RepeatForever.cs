@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Garravel
 {
-	/// <summary>Runs an action again each time it ends, until cancelled.</summary>
+	/// <summary>
+	/// Runs an action again each time it ends, until cancelled.
+	/// </summary>
 	public class RepeatForever : BaseAction
 	{
 		private FiniteTimeAction action;

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace Garravel
 {
-	/// <summary>Runs its actions one after another; its duration is theirs added up.</summary>
+	/// <summary>
+	/// Runs its actions one after another; its duration is theirs added up.
+	/// </summary>
 	public class Sequence : FiniteTimeAction
 	{
 		private FiniteTimeAction[] actions;

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Garravel
 {
-	/// <summary>Moves the target's local position to a point.</summary>
+	/// <summary>
+	/// Moves the target's local position to a point.
+	/// </summary>
 	public class MoveLocalTo : FiniteTimeAction
 	{
 		private Vector3 from;
@@ -24,7 +26,9 @@ namespace Garravel
 		}
 	}
 
-	/// <summary>Scales the target to a local scale.</summary>
+	/// <summary>
+	/// Scales the target to a local scale.
+	/// </summary>
 	public class ScaleTo : FiniteTimeAction
 	{
 		private Vector3 from;
@@ -46,7 +50,9 @@ namespace Garravel
 		}
 	}
 
-	/// <summary>Turns the target by Euler angles, added to the angles it had at the start.</summary>
+	/// <summary>
+	/// Turns the target by Euler angles, added to the angles it had at the start.
+	/// </summary>
 	public class RotateBy : FiniteTimeAction
 	{
 		private Vector3 from;
@@ -68,7 +74,9 @@ namespace Garravel
 		}
 	}
 
-	/// <summary>Turns the target's local rotation to a rotation along the shortest arc.</summary>
+	/// <summary>
+	/// Turns the target's local rotation to a rotation along the shortest arc.
+	/// </summary>
 	public class RotateQuaternionSpherically : FiniteTimeAction
 	{
 		private Quaternion from;

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace Garravel
 {
-	/// <summary>Hands a value going from one number to another over the duration to a callback.</summary>
+	/// <summary>
+	/// Hands a value going from one number to another over the duration to a callback.
+	/// </summary>
 	public class UpdateValue : FiniteTimeAction
 	{
 		private float from;

@@ -8,11 +8,10 @@ namespace Garravel
 	public class VersionInfo
 	{
 		public string bundleIdentifier;
-		public string version;
 
 		public static VersionInfo GetDefaultVersionInfo()
 		{
-			return new VersionInfo { bundleIdentifier = Application.identifier, version = Application.version };
+			return new VersionInfo { bundleIdentifier = Application.identifier };
 		}
 	}
 }

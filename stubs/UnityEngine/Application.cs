@@ -26,7 +26,6 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return true; } }
         public static bool isPlaying { get { return true; } }
-        public static string version { get { return "1.0"; } }
         public static string identifier { get { return "com.example.linegame"; } }
         public static int targetFrameRate { get; set; }
         public static NetworkReachability internetReachability

@@ -64,6 +64,7 @@ namespace Game.Tests
         static string Tools(string url, string data)
         {
             StartGame(url, data, true);
+            ApplicationManager.instance.AchivmentManager.UpdateAchivmentStatus(AchivmentManager.LEVEL_FINISHED, true, 1);
             Tap("resetAchievements");
             string reset = GameCenterPlatform.Achievements.Count.ToString();
             Tap("playButton");

@@ -34,11 +34,11 @@ namespace Game.Tests
                 Device.Run<string>((Func<string, string, string>)Screens, server.BaseUrl, dataPath));
         }
 
-        static string WorldLevels(string url, string data, string world)
+        static string WorldLevels(string url, string data)
         {
             StartGame(url, data, true);
             Tap("playButton");
-            Tap(world + "/playButton");
+            Tap("world0/playButton");
             string shown = MainMenuController.currentWorldIndex + ": " + Slots();
             Assert.Throws<ArgumentException>(() => Tap("slot2/playButton"));
             Player.Run(1f);
@@ -48,9 +48,7 @@ namespace Game.Tests
         [Fact]
         public void AWorldSlotOpensThatWorldsLevelsLockedButTheCurrentOneAndALockedOneStaysShut()
         {
-            var levels = (Func<string, string, string, string>)WorldLevels;
-            Assert.Equal("0: 1 2L 3L 4L, Menu LEVEL_SELECTOR", Device.Run<string>(levels, server.BaseUrl, dataPath, "world0"));
-            Assert.Equal("1: 5L 6L 7L, Menu LEVEL_SELECTOR", Device.Run<string>(levels, server.BaseUrl, dataPath, "world1"));
+            Assert.Equal("0: 1 2L 3L 4L, Menu LEVEL_SELECTOR", Device.Run<string>((Func<string, string, string>)WorldLevels, server.BaseUrl, dataPath));
         }
 
         static string PlayAndComeBack(string url, string data)

@@ -75,33 +75,23 @@ namespace Game.Tests
             Assert.Equal(105, server.Coins);
         }
 
-        class Ranked : Popup
-        {
-            public PopupPriority rank = PopupPriority.Normal;
-            public override PopupPriority Priority { get { return rank; } }
-        }
-
         static string Queue(string url, string data)
         {
             StartGame(url, data, true);
             var shown = new List<string>();
-            Func<string, PopupPriority, Popup> show = (name, rank) =>
+            Func<string, Popup> show = name =>
             {
-                var popup = new GameObject(name).AddComponent<Ranked>();
-                popup.rank = rank;
+                var popup = new GameObject(name).AddComponent<Popup>();
                 popup.onShowed += p => shown.Add(p.name);
                 popup.Show(ApplicationManager.instance.PopupManager);
                 return popup;
             };
-            Popup first = show("first", PopupPriority.Normal);
+            Popup first = show("first");
             Player.Run(0.5f);
-            show("low", PopupPriority.Low);
-            show("second", PopupPriority.Normal);
-            Popup high = show("high", PopupPriority.High);
+            show("second");
+            show("third");
             Player.Run(0.5f);
             string queued = Popups();
-            high.Close();
-            Player.Run(1f);
             first.Close();
             Player.Run(1f);
             ApplicationManager.instance.PopupManager.CurrentPopup.Close();
@@ -110,9 +100,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PopupsShowOneAtATimeByPriorityThenInTheOrderTheyCame()
+        public void PopupsShowOneAtATimeInTheOrderTheyCame()
         {
-            Assert.Equal("high first second low / first high first second low / low",
+            Assert.Equal("first second third / first second third / third",
                 Device.Run<string>((Func<string, string, string>)Queue, server.BaseUrl, dataPath));
         }
 

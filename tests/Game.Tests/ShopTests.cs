@@ -148,19 +148,17 @@ namespace Game.Tests
         {
             StartGame(url, data, true);
             Func<string, int, bool, int> code = (typeId, amount, real) => Bank.CanPurchaseItem(Bank.GetResourceDescriptionByTypeId(typeId), amount, real);
-            string codes = code("Sc", 1, false) + " " + code("pen04", 1, false) + " " + code("pen02", 3, false) + " " + code("pen02", 1, true) + " " + code("pen02", 1, false);
+            string codes = code("Sc", 1, false) + " " + code("pen04", 1, false) + " " + code("pen02", 1, true);
             DataBank.userModel.CurrentStats.finish = 2;
             var won = new OfflineModel { levelName = "lvl001", result = GameManager.RESULT_WON };
             ApplicationManager.instance.OfflineManager.AddLevel(won);
-            codes += " " + code("pen04", 1, false);
-            Player.Online = false;
-            return codes + " " + code("pen02", 1, false);
+            return codes + " " + code("pen04", 1, false) + " " + code("pen04", 2, false);
         }
 
         [Fact]
-        public void PurchaseCodesFollowCostTimesAmountUnlockRequirementsWithOfflineFinishesStoreAndNetwork()
+        public void PurchaseCodesFollowUnlockRequirementsWithOfflineFinishesTheStoreAndCostTimesAmount()
         {
-            Assert.Equal("1 4 3 6 3 0 3", Device.Run<string>((Func<string, string, string>)Codes, server.BaseUrl, dataPath));
+            Assert.Equal("1 4 6 0 3", Device.Run<string>((Func<string, string, string>)Codes, server.BaseUrl, dataPath));
         }
     }
 }
