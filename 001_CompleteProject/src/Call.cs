@@ -85,8 +85,7 @@ public class Call
         }
         else
         {
-            // CallError runs before failed, so overrides that also call failed make it fire twice
-            // when both are set.
+            // CallError runs before failed; failed fires here once, so overrides do not call it.
             CallError();
             Debug.Log("Error Call : " + GetType().Name);
             if (failed != null)

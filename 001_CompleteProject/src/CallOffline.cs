@@ -81,14 +81,6 @@ public class CallOffline : Call
         }
     }
 
-    protected override void CallError()
-    {
-        base.CallError();
-        if (failed != null)
-        {
-            failed(string.Empty);
-        }
-    }
 
     /// <summary>
     /// The pair order, including the repeated session and salt entries, is part of the hash input,

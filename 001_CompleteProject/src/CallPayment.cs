@@ -91,12 +91,8 @@ public class CallPayment : Call
     protected override void CallError()
     {
         base.CallError();
-        // Records the transaction, receipt and type for the offline manager before reporting
-        // failure.
+        // Records the transaction, receipt and type for the offline manager; EndCall then reports
+        // the failure.
         UnityHelpers.MonoSingleton<ApplicationManager>.instance.OfflineManager.AddTransactionFailed(_transactionId, _receipt, desc.typeId);
-        if (failed != null)
-        {
-            failed(string.Empty);
-        }
     }
 }

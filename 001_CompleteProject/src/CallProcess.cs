@@ -49,12 +49,4 @@ public class CallProcess : Call
 
     }
 
-    protected override void CallError()
-    {
-        base.CallError();
-        if (failed != null)
-        {
-            failed(string.Empty);
-        }
-    }
 }

@@ -37,18 +37,11 @@ public class CallSave : Call
             }
         } else if (json[UserModelConst.EXCEPTION] != null) {
             Debug.Log(this.GetType().Name + " error code : " + json[UserModelConst.EXCEPTION][UserModelConst.EXCEPTION_CODE] + " message " + json[UserModelConst.EXCEPTION][UserModelConst.EXCEPTION_MESSAGE]);
-            CallError();
+            if (failed != null) {
+                failed(string.Empty);
+            }
         }
 	}
-
-    protected override void CallError()
-    {
-        base.CallError();
-
-		if (failed != null) {
-			failed(string.Empty);
-		}
-    }
 
 	/// <summary>
 	/// Order matters: SHAHelper joins the pairs in list order, so reordering or dropping a pair,

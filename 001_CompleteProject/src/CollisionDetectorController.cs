@@ -27,8 +27,7 @@ public class CollisionDetectorController : MonoBehaviour {
 	/// </summary>
 	private float _switchVelocityMin = 80, _switchVelocityMax = 120;
     /// <summary>
-    /// These stay 0 until the setters run, which Awake always does by assigning through the
-    /// properties.
+    /// Kept by the setters, which Awake runs with the thresholds it starts with.
     /// </summary>
     private float sqrSwitchVelocityMin, sqrSwitchVelocityMax;
     public float switchVelocityMin {
@@ -87,6 +86,8 @@ public class CollisionDetectorController : MonoBehaviour {
 
     private void Awake() {
 
+        switchVelocityMin = _switchVelocityMin;
+        switchVelocityMax = _switchVelocityMax;
         if (switchVelocityMin < 0) {
             switchVelocityMin = 0;
         }

@@ -123,10 +123,11 @@ public class DataBank
                 {
                     resourceItemsByBehaviour.Add(behaviour, new List<ResourceItem>());
                 }
-                // Every call adds the passed item to the behaviour lists, even when it was merged
-                // into an existing collectible. The lists can therefore hold repeats and items
-                // other than the stored one.
-                resourceItemsByBehaviour[behaviour].Add(resItem);
+                // The stored item is listed once, however many calls add to it.
+                if (!resourceItemsByBehaviour[behaviour].Contains(resourceCollectibleItems[resItem.resDesc.typeId]))
+                {
+                    resourceItemsByBehaviour[behaviour].Add(resourceCollectibleItems[resItem.resDesc.typeId]);
+                }
             }
         }
         else

@@ -111,9 +111,9 @@ public class DrawLine : MonoBehaviour {
 
         for (int i = 0; i < length; i++)
         {
-            // The last two points reuse the previous segment's angle, so the end cap follows the
-            // line's direction.
-            if (i < length - 2)
+            // The last point reuses the previous segment's angle, so the end cap follows the line's
+            // direction.
+            if (i < length - 1)
             {
                 m = Mathf.Atan2(colliderPoints[i].y - colliderPoints[i + 1].y, colliderPoints[i].x - colliderPoints[i + 1].x);
                 // Adding PI/2 turns the segment direction into its normal, which is the offset
@@ -124,7 +124,7 @@ public class DrawLine : MonoBehaviour {
             var cosM = Mathf.Cos(m);
             var sinM = Mathf.Sin(m);
 
-            float p = (float)i / (float)(length - 2);
+            float p = (float)i / (float)(length - 1);
             // Start and end values are equal, so the thickness is constant along the line.
             var currentThcknss = Mathf.Lerp(currentLineThickness, currentLineThickness, p);
 

@@ -290,8 +290,8 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
     }
     #endregion
     /// <summary>
-    /// Unbounded trace over the whole picture; it has no turn limit, so the start pixel must have
-    /// at least one set neighbour or the inner loop never ends.
+    /// Trace over the whole picture. A start pixel with no set neighbour (or none at all) gives a
+    /// single point, which the caller drops.
     /// </summary>
     private void GetPath(int sx, int sy, List<Vector3> linePoints)
     {
@@ -302,7 +302,14 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
         do
         {
             linePoints.Add(new Vector3(x, y, 0));
-            while (!GetRight(x, y, ref dirX, ref dirY)) ;
+            int counter = 0;
+            while (!GetRight(x, y, ref dirX, ref dirY))
+            {
+                if ((++counter) == 8)
+                {
+                    return;
+                }
+            }
             x += dirX;
             y += dirY;
             dirX = -dirX;

@@ -170,8 +170,7 @@ public class FastLineRendererController : MonoBehaviour
 			rasterizedMeshColliderMaker.colliderStartConfig = this.colliderStartConfig;
 			rasterizedMeshColliderMaker.colliderEndConfig = this.colliderEndConfig;
 			linePoints = this.colliderMaker.OptimisePointsWithAngle(linePoints, 3f);
-			// This branch does no 10° pass, so triggers use whatever linePointsForTriggers already
-			// held.
+			this.linePointsForTriggers = this.colliderMaker.OptimisePointsWithAngle(linePoints, 10f);
 			this.colliderMaker.CreateColliders(linePoints, this.colliderMaterial, this.radius);
 			if (this.physicsConfig.lineTriggersForContinuous)
 			{

@@ -56,7 +56,7 @@ public class FreezePosition : MonoBehaviour
     private void OnCollisionEnter2D(Collision2D collision)
     {
         FastLineRendererController line = collision.collider.GetComponent<FastLineRendererController>();
-        if (line == null)
+        if (line == null && collision.collider.transform.parent)
             line = collision.collider.transform.parent.GetComponent<FastLineRendererController>();
 
         if (line)
@@ -83,7 +83,7 @@ public class FreezePosition : MonoBehaviour
     private void OnCollisionExit2D(Collision2D collision)
     {
         FastLineRendererController line = collision.collider.GetComponent<FastLineRendererController>();
-        if (line == null)
+        if (line == null && collision.collider.transform.parent)
             line = collision.collider.transform.parent.GetComponent<FastLineRendererController>();
 
         if (line && this.collisions.Contains(line))

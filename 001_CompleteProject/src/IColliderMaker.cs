@@ -72,13 +72,18 @@ public abstract class IColliderMaker : MonoBehaviour
     /// </summary>
     public void CalculateMass()
     {
-        massCenterX /= _lineLength;
-        massCenterY /= _lineLength;
+        // A line of no length keeps its sums (zero) rather than dividing by zero.
+        if (_lineLength > 0)
+        {
+            massCenterX /= _lineLength;
+            massCenterY /= _lineLength;
+        }
 
         int pointsCount = massPoints.Count;
         // Divides by about the number of point pairs, e.g. 5 points give 4*4*0.5 = 8.
         sqrDensity /= (pointsCount - 1) * (pointsCount - 1) * 0.5f;
-        hankCoeff = _lineLength * (1 / Mathf.Sqrt((float)sqrDensity));
+        // No spread between the points (one point, or all at one place) makes no hank.
+        hankCoeff = sqrDensity > 0 ? _lineLength * (1 / Mathf.Sqrt((float)sqrDensity)) : 0;
 
         massPoints.Clear();
     }

@@ -123,9 +123,8 @@ public class NotEnoughPopup : InGamePopup
 			coin.transform.position = coinStartTransform.position;
 
 			coin.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.4f);
-			// Uses the world position stored in Init as a local target. This only matches when the
-			// parent's local and world spaces coincide.
-			coin.transform.DOLocalMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(() =>
+			// Flies to the counter's world position stored in Init.
+			coin.transform.DOMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(() =>
 			{
 				Garravel.MonoSingleton<SoundManager>.instance.PlaySound(SoundType.ui_coin_counter);
 				Destroy(coin);
@@ -136,5 +135,14 @@ public class NotEnoughPopup : InGamePopup
 	public override void OnEscapeButton()
 	{
 		Close();
+	}
+
+	/// <summary>
+	/// A reward that comes after the popup is gone no longer reaches it.
+	/// </summary>
+	protected override void OnDestroy()
+	{
+		EventManager.StopListening(EventName.UI_DOUBLE_COINS_REWARD, onDoubleCoinsRewardHandler);
+		base.OnDestroy();
 	}
 }

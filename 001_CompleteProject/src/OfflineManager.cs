@@ -37,6 +37,11 @@ public class OfflineManager : MonoBehaviour {
 	private Stats offilneStats;
 	private OfflineModel offlineModel;
 	private CallOffline callOffline;
+	/// <summary>
+	/// What the queued CallOffline sends; a success takes off only this much.
+	/// </summary>
+	private OfflineModel sentModel;
+	private List<FinishLevel> sentLevels;
 	
 
 	void Start () {
@@ -128,6 +133,8 @@ public class OfflineManager : MonoBehaviour {
 	{
 		if(offlineModel != null)
 		{
+			sentModel = new OfflineModel { games = offlineModel.games, win = offlineModel.win, currency = offlineModel.currency };
+			sentLevels = new List<FinishLevel>(levels);
 			callOffline = new CallOffline(offlineModel.games, offlineModel.win, offlineModel.currency, levels);
 			callOffline.successful += CallOfflineSuccesfulHandler;
 			callOffline.failed += CallOfflineFailedHandler;
@@ -175,19 +182,32 @@ public class OfflineManager : MonoBehaviour {
 		callOffline = null;
 		
 		// Offline currency is credited only after the server accepts the progress.
-		MonoSingleton<ApplicationManager>.instance.DataBank.AddResourceItemByTypeId(ResourceParser.TYPE_SC, offlineModel.currency);
+		MonoSingleton<ApplicationManager>.instance.DataBank.AddResourceItemByTypeId(ResourceParser.TYPE_SC, sentModel.currency);
 		List<string> levelList = new List<string>();
-		foreach(FinishLevel fl in levels)
+		foreach(FinishLevel fl in sentLevels)
 		{
 			levelList.Add(fl.levelName);
 		}
 		UserModelConst.parseUnlockedLevels(levelList);
 		
-		// Reset only on success. A failure keeps the model and levels for the next send.
-		offlineModel = new OfflineModel();
-		levels.Clear();
-		levelsById.Clear();
-		ObscuredPrefs.SetString(OFFLINE_DATA_PREFS, string.Empty);
+		// Only on success, and only what was sent is taken off: games finished while the call
+		// waited stay for the next send. A failure keeps everything.
+		offlineModel.games -= sentModel.games;
+		offlineModel.win -= sentModel.win;
+		offlineModel.currency -= sentModel.currency;
+		foreach(FinishLevel fl in sentLevels)
+		{
+			levels.Remove(fl);
+			levelsById.Remove(fl.levelName);
+		}
+		if(offlineModel.games > 0)
+		{
+			SaveOfflineData();
+		}
+		else
+		{
+			ObscuredPrefs.SetString(OFFLINE_DATA_PREFS, string.Empty);
+		}
 	}
 	
 	private void CallOfflineFailedHandler(string result)

@@ -229,11 +229,11 @@ public class PenSelectorPopup : InGamePopup
 	void onPurchaseFinishedHandler(bool success, ResourceDescription desc)
 	{
 		Debug.Log ("PenSlot onPurchaseFinishedHandler success: " + success);
-		// Unsubscribes from whichever slot is current now. If the selection changed during the
-		// purchase, this is not the pen that was subscribed.
-		_currentSlot.penDescription.purchaseBehavior.finished -= onPurchaseFinishedHandler;
+		// The bought pen is used even if the list moved to another pen during the purchase.
+		desc.purchaseBehavior.finished -= onPurchaseFinishedHandler;
 		if(success)
 		{
+			_currentSlot = penSlotsList.Find(slot => slot.penDescription == desc);
 			OnUseButtonTouchHandler();
 		}
 	}
@@ -273,11 +273,14 @@ public class PenSelectorPopup : InGamePopup
 	void onPurchaseSuccessHandler(string id)
 	{
 		Debug.Log ("PenSlot onPurchaseSuccessHandler " + id + " this " + purchaseButton.thisProductId);
-		// Callbacks for other products are ignored and leave both handlers subscribed.
-		if(id == purchaseButton.thisProductId)
+		// Callbacks for products of no pen here are ignored and leave both handlers subscribed. The
+		// bought pen is used even if the list moved to another pen during the purchase.
+		PenSlot bought = penSlotsList.Find(slot => slot.penDescription.purchaseBehavior.externalShopId == id);
+		if(bought != null)
 		{
 			ApplicationManager.instance.GetPurchaseManager.successful -= onPurchaseSuccessHandler;
 			ApplicationManager.instance.GetPurchaseManager.failed -= onPurchaseFailedHandler;
+			_currentSlot = bought;
 			OnUseButtonTouchHandler();
 		}
 	}
@@ -311,6 +314,10 @@ public class PenSelectorPopup : InGamePopup
 	void Clean()
 	{
 		Debug.Log ("PenSelectorPopup Clean");
+		// A purchase still running when the popup goes calls back no more.
+		penSlotsList.ForEach(slot => slot.penDescription.purchaseBehavior.finished -= onPurchaseFinishedHandler);
+		ApplicationManager.instance.GetPurchaseManager.successful -= onPurchaseSuccessHandler;
+		ApplicationManager.instance.GetPurchaseManager.failed -= onPurchaseFailedHandler;
 		penSlotsList.Clear();
 		// The list is set to null after Clean, so only null-checked code may touch it afterwards.
 		penSlotsList = null;

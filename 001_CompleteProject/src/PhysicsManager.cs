@@ -83,6 +83,13 @@ public class PhysicsManager : MonoBehaviour
 						changedAnything = true;
 				}
 			}
+			if (changedAnything)
+				ForcePerformChangesAtRuntime (builder.GetAllObjects);
+		}
+
+		foreach (GameObject line in lines) {
+			if (physicsConfig.ApplyLineSettings (line))
+				ForcePerformChangesAtRuntime (line);
 		}
 	}
 	

@@ -104,10 +104,13 @@ public class PopupManager : MonoBehaviour
         }
 
         // Popups already marked to close are left out, even though their nodes are still in the
-        // tree.
+        // tree. Children follow the roots, level by level.
         var result = new List<Popup>(popups.Count);
-        foreach (var node in popups)
+        var nodes = new List<PopupNode>(popups);
+        for (int i = 0; i < nodes.Count; i++)
         {
+            var node = nodes[i];
+            nodes.AddRange(node.childs);
             if (node.shoulbBeClosed || node.popup == null)
             {
                 continue;
@@ -369,14 +372,16 @@ public class PopupManager : MonoBehaviour
     {
         if(instantly)
         {
-            // RemovePopup takes the node out of popups, so the loop ends. It throws if the current
-            // popup is a child of a removed root.
+            // Nothing is current any more, so a current child does not stop its root's removal,
+            // and a pending tween completion has nothing to finish. RemovePopup takes the node
+            // out of popups, so the loop ends.
+            currentPopupNode = null;
+            currentTweenAction = null;
             while (popups.Count > 0)
             {
                 RemovePopup(popups[0]);
             }
 
-            currentPopupNode = null;
             somePopupsWasMarkedToClose = false;
             popupChangeInProgress = false;
 
@@ -464,8 +469,9 @@ public class PopupManager : MonoBehaviour
 
         popup.shoulbBeClosed = true;
 
-        var childs = popup.childs;
-        for (int i = 0, len = childs.Count; i < len; i++)
+        // A copy, as a detaching child leaves popup.childs while the loop runs.
+        var childs = popup.childs.ToArray();
+        for (int i = 0, len = childs.Length; i < len; i++)
         {
             MarkToClose(childs[i], false, closeAll);
         }

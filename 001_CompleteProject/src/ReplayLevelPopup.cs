@@ -192,7 +192,7 @@ public class ReplayLevelPopup : InGamePopup
 			coin.transform.parent = transform;
 			coin.transform.position = coinStartTransform.position;
 			coin.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.4f);
-			coin.transform.DOLocalMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
+			coin.transform.DOMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
 			{
 				Garravel.MonoSingleton<SoundManager>.instance.PlaySound(SoundType.ui_coin_counter);
 				Destroy(coin);
@@ -224,5 +224,14 @@ public class ReplayLevelPopup : InGamePopup
 		nextButton.onClick.RemoveAllListeners();
 		freeCoinsButton.onClick.RemoveAllListeners();
 		base.Close();
+	}
+
+	/// <summary>
+	/// A reward that comes after the popup is gone no longer reaches it.
+	/// </summary>
+	protected override void OnDestroy()
+	{
+		EventManager.StopListening(EventName.UI_DOUBLE_COINS_REWARD, onDoubleCoinsRewardHandler);
+		base.OnDestroy();
 	}
 }

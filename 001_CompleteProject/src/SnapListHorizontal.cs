@@ -123,7 +123,7 @@ public class SnapListHorizontal : MonoBehaviour
 
         deltaX = _arrayOfElements[0].GetComponent<RectTransform>().rect.width * elementLength / 3f * 2f;
 
-        _scrollingPanel.anchoredPosition = new Vector2(0, _scrollingPanel.anchoredPosition.x);
+        _scrollingPanel.anchoredPosition = new Vector2(0, _scrollingPanel.anchoredPosition.y);
 
         if (ScrollUpButton)
         {
@@ -136,7 +136,7 @@ public class SnapListHorizontal : MonoBehaviour
         //If we added initial element show it
         if (_startingIndex > -1)
         {
-            _startingIndex = minElementsNum = _startingIndex > _arrayOfElements.Length ? _arrayOfElements.Length - 1 : _startingIndex;
+            _startingIndex = minElementsNum = _startingIndex >= _arrayOfElements.Length ? _arrayOfElements.Length - 1 : _startingIndex;
             SnapToElement(_startingIndex);
         }
     }
@@ -185,10 +185,10 @@ public class SnapListHorizontal : MonoBehaviour
 				if (selected!=null)
 					selected.Invoke();
                 //notify
-
-                _arrayOfElements[a].GetComponent<CanvasGroup>().interactable = true;
             }
         }
+        // Only the nearest item can be clicked, for as long as it stays the nearest.
+        _arrayOfElements[minElementsNum].GetComponent<CanvasGroup>().interactable = true;
 
         // Targets the negated anchored x of the nearest item, so that item moves to the panel
         // origin.

@@ -69,12 +69,14 @@ public class TaskManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A failed task is unsubscribed but left at the head, so the queue stalls and never reaches
-	/// FinishedTasks.
+	/// A failed task is unsubscribed and dropped, and the queue goes on with the next one.
 	/// </summary>
 	void onTaskFail(ITask task){
 		_currentTask.complete -= onTaskComplete;
 		_currentTask.fail -= onTaskFail;
+
+		taskList.RemoveAt(0);
+		GetTaskToExecute();
 	}
 	
 	/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): the tweens the game starts (DOLocalMove, DOScale, DOPath,
+// Stand-in for DOTween (DG.Tweening): the tweens the game starts (DOLocalMove, DOMove, DOScale, DOPath,
 // DOShakePosition) run on the stand-in's frame loop, stepped by game time from a hidden runner object
 // kept across scenes; they ease their value and fire OnComplete at the end. Kill, DOKill and
 // DOTween.Kill stop tweens without completing them; a tween whose target was destroyed just stops.
@@ -131,6 +131,13 @@ namespace DG.Tweening
             Vector3 from = Vector3.zero;
             return new Tweener(target, duration, () => from = target.localPosition,
                 t => target.localPosition = Vector3.LerpUnclamped(from, endValue, t));
+        }
+
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
+        {
+            Vector3 from = Vector3.zero;
+            return new Tweener(target, duration, () => from = target.position,
+                t => target.position = Vector3.LerpUnclamped(from, endValue, t));
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
