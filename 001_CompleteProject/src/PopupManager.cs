@@ -372,9 +372,13 @@ public class PopupManager : MonoBehaviour
     {
         if(instantly)
         {
-            // Nothing is current any more, so a current child does not stop its root's removal,
-            // and a pending tween completion has nothing to finish. RemovePopup takes the node
-            // out of popups, so the loop ends.
+            // The popup on screen goes first, as it may be a child of a root, and a pending tween
+            // completion has nothing left to finish. RemovePopup takes the node out of popups, so
+            // the loop ends.
+            if (currentPopupNode != null)
+            {
+                RemovePopup(currentPopupNode);
+            }
             currentPopupNode = null;
             currentTweenAction = null;
             while (popups.Count > 0)

@@ -113,15 +113,21 @@ namespace Game.Tests
             config.lineColliderType = IColliderMaker.ColliderType.LineMesh;
             made += ", " + draw(new[] { new Vector2(-300, -400), new Vector2(-260, -400), new Vector2(-220, -400) });
             config.lineColliderType = IColliderMaker.ColliderType.Primitive;
+            config.lineTriggersForContinuous = true;
             var hank = Enumerable.Range(0, 40).Select(i => new Vector2(150 + 100 * Mathf.Cos(i * 0.5f), -300 + 100 * Mathf.Sin(i * 0.5f) + i)).ToArray();
             string loops = draw(hank);
-            return made + ", " + loops.Split(' ')[0] + " " + (loops.Split(' ')[2].Split('/').Length > 0 && int.Parse(loops.Split(' ')[2].Split('/')[0]) > 20);
+            FastLineRendererController hankLine = UnityEngine.Object.FindObjectsOfType<FastLineRendererController>().Last(l => l.GetComponents<Collider2D>().Length > 0);
+            // a setting changed while playing reaches the lines already drawn
+            config.lineLinearDrag = 2.5f;
+            Player.Step();
+            return made + ", " + loops.Split(' ')[0] + " " + (loops.Split(' ')[2].Split('/').Length > 0 && int.Parse(loops.Split(' ')[2].Split('/')[0]) > 20)
+                + " triggers " + (hankLine.transform.Find("t").GetComponent<PolygonCollider2D>().GetPath(0).Length > 0) + " drag " + hankLine.GetComponent<Rigidbody2D>().drag;
         }
 
         [Fact]
         public void EachColliderMakerBuildsTheLinesCollidersAndAHankIsRasterized()
         {
-            Assert.Equal("PrimitiveColliderMaker 5c , LineMeshColliderMaker 0c 5+5+10, RasterizedMeshColliderMaker True",
+            Assert.Equal("PrimitiveColliderMaker 5c , LineMeshColliderMaker 0c 5+5+10, RasterizedMeshColliderMaker True triggers True drag 2.5",
                 Device.Run<string>((Func<string, string, string>)Makers, server.BaseUrl, dataPath));
         }
 
@@ -145,13 +151,17 @@ namespace Game.Tests
             Player.Run(2f);
             string fading = fader.GetComponent<BoxCollider2D>().enabled + " ";
             Player.Run(1.5f);
-            return force + ", pinned " + (block.transform.localPosition == pinned) + ", fader " + fading + fader.GetComponent<BoxCollider2D>().enabled + fader.GetComponent<UnityEngine.UI.Image>().enabled;
+            // a body at the scene's root, such as the ground, touches the pinned block
+            int errors = Player.Log.Count(line => line.StartsWith("Exception"));
+            Physics.Contact(block, new GameObject("ground", typeof(BoxCollider2D)));
+            errors = Player.Log.Count(line => line.StartsWith("Exception")) - errors;
+            return force + ", pinned " + (block.transform.localPosition == pinned) + " " + errors + " errors, fader " + fading + fader.GetComponent<BoxCollider2D>().enabled + fader.GetComponent<UnityEngine.UI.Image>().enabled;
         }
 
         [Fact]
         public void EffectorsScaleTheirAuthoredForceAPinnedBlockStaysAndATouchedFaderGoesAfterItsShake()
         {
-            Assert.Equal("20 30 30, pinned True, fader True FalseFalse", Device.Run<string>((Func<string, string, string>)Obstacles, server.BaseUrl, dataPath));
+            Assert.Equal("20 30 30, pinned True 0 errors, fader True FalseFalse", Device.Run<string>((Func<string, string, string>)Obstacles, server.BaseUrl, dataPath));
         }
     }
 }

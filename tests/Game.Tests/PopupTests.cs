@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Garravel;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -64,15 +65,28 @@ namespace Game.Tests
             ApplicationManager.instance.CommunicationManager.AddToQueue(changeName);
             ApplicationManager.instance.CommunicationManager.AddToQueue(rewardVideo);
             Player.Run(1f);
+            // offline a call fails at once; a call still waiting for its answer when that call's
+            // timeout would have ended is answered
+            Player.Online = false;
+            var offline = new CallRewardVideo(5);
+            offline.failed += result => answers += ", offline failed";
+            ApplicationManager.instance.CommunicationManager.AddToQueue(offline);
+            float timeOut = Time.time + 5f;
+            Player.Online = true;
+            Player.RunUntil(() => Time.time + Time.deltaTime >= timeOut - 1e-6f, 6f);
+            var late = new CallRewardVideo(5);
+            late.failed += result => answers += ", late failed";
+            ApplicationManager.instance.CommunicationManager.AddToQueue(late);
+            Player.Run(1f);
             return answers;
         }
 
         [Fact]
         public void ChangeNameAndRewardVideoReachTheServer()
         {
-            Assert.Equal("reward {\"response\":{}}", Device.Run<string>((Func<string, string, string>)Calls, server.BaseUrl, dataPath));
+            Assert.Equal("reward {\"response\":{}}, offline failed", Device.Run<string>((Func<string, string, string>)Calls, server.BaseUrl, dataPath));
             Assert.Equal("Bob", server.Name);
-            Assert.Equal(105, server.Coins);
+            Assert.Equal(110, server.Coins);
         }
 
         static string Queue(string url, string data)
@@ -104,6 +118,53 @@ namespace Game.Tests
         {
             Assert.Equal("first second third / first second third / third",
                 Device.Run<string>((Func<string, string, string>)Queue, server.BaseUrl, dataPath));
+        }
+
+        /// <summary>A popup that stays open when its parent closes.</summary>
+        public class DetachingPopup : Popup
+        {
+            public override bool DeatachOnParentClose
+            {
+                get { return true; }
+            }
+        }
+
+        static string Closing(string url, string data)
+        {
+            StartGame(url, data, true);
+            PopupManager manager = ApplicationManager.instance.PopupManager;
+            Func<string, Type, Popup, Popup> show = (name, type, parent) =>
+            {
+                var popup = (Popup)new GameObject(name).AddComponent(type);
+                popup.Show(manager, parent);
+                Player.Run(1f);
+                return popup;
+            };
+            Popup first = show("parent", typeof(Popup), null);
+            show("detaching", typeof(DetachingPopup), first);
+            show("child", typeof(Popup), first);
+            string seen = Popups();
+            first.Close();
+            Player.Run(1f);
+            seen += " / " + Popups();
+            show("child", typeof(Popup), manager.CurrentPopup);
+            manager.CloseAllPopups(true);
+            seen += " / " + Popups() + ",";
+            int errors = Player.Log.Count(line => line.StartsWith("Exception"));
+            var last = new GameObject("moving in", typeof(RectTransform)).AddComponent<Popup>();
+            last.Show(manager);
+            // the entrance has moved the popup in, the manager finishes it a few frames later
+            Player.RunUntil(() => ((RectTransform)last.transform).anchoredPosition.y == 0, 1f);
+            manager.CloseAllPopups(true);
+            Player.Run(2f);
+            return seen + Popups() + " " + (Player.Log.Count(line => line.StartsWith("Exception")) - errors) + " errors";
+        }
+
+        [Fact]
+        public void ClosingAParentLeavesItsDetachingChildOpenAndClosingAllAtOnceClosesChildrenAndPopupsMovingIn()
+        {
+            Assert.Equal("parent detaching child / detaching / , 0 errors",
+                Device.Run<string>((Func<string, string, string>)Closing, server.BaseUrl, dataPath));
         }
 
         static string Texts(string url, string data)
