@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Example;
 using UnityEngine;
@@ -76,6 +77,32 @@ namespace Game.Tests
             Assert.Equal(100, server.Coins);
             Assert.Equal("110 0 True empty", Run(true));
             Assert.Equal(110, server.Coins);
+        }
+
+        static string WonWhileSending(string url, string data)
+        {
+            StartGame(url, data, true);
+            Player.Run(2f);
+            Player.Online = false;
+            WinFirstLevel();
+            Player.Online = true;
+            // the progress waits behind another call, and a second level's result could not be saved
+            ApplicationManager.instance.CommunicationManager.AddToQueue(new CallChangeName("Bob"));
+            ApplicationManager.instance.OfflineManager.SendOfflineProgress();
+            var won = new OfflineModel { levelName = "lvl002", currency = 10, result = GameManager.RESULT_WON };
+            ApplicationManager.instance.OfflineManager.AddLevel(won);
+            Player.Run(1f);
+            return Bank.getActualCurrency() + " " + ApplicationManager.instance.OfflineManager.GetOfflineCurrency() + " " + Queue();
+        }
+
+        [Fact]
+        public void AGameWonWhileTheProgressIsSentStaysForTheNextSend()
+        {
+            Assert.Equal("120 10 queued", Device.Run<string>((Func<string, string, string>)WonWhileSending, server.BaseUrl, dataPath));
+            Assert.Equal(110, server.Coins);
+            Assert.Equal("120 0 True empty", Run(true));
+            Assert.Equal(120, server.Coins);
+            Assert.Equal(new[] { "lvl001", "lvl002" }, server.FinishedLevels.OrderBy(l => l));
         }
     }
 }

@@ -45,7 +45,8 @@ namespace Game.Tests
             OpenPens(0);
             string states = Slots() + ", " + Text("infoLabel");
             Program.Do(new[] { "swipe", "list", "-900" });
-            states += ", " + Text("infoLabel");
+            states += ", " + Text("infoLabel") + " " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<PenSlot>()
+                .Where(s => s.GetComponent<CanvasGroup>().interactable).Select(s => s.penDescription.typeId));
             Program.Do(new[] { "swipe", "list", "600" });
             Player.Online = false;
             Tap("buyBySoft");
@@ -54,10 +55,11 @@ namespace Game.Tests
             Tap("ErrorPopup(Clone)/closeButton");
             Player.Run(1f);
             Player.Online = true;
-            Tap("buyBySoft");
-            Player.Run(1f);
-            states += ", " + Slots() + " " + Bank.getActualCurrency() + " " + DataBank.userModel.ActivePen;
-            Program.Do(new[] { "swipe", "list", "300" });
+            // the list moves on to the next pen before the server's answer
+            Program.Tap("buyBySoft");
+            Program.Do(new[] { "swipe", "list", "-300" });
+            states += ", " + Slots() + " " + Bank.getActualCurrency() + " " + DataBank.userModel.ActivePen + " " + Bank.getResourceItemsByBehaviour("Collectible").Count;
+            Program.Do(new[] { "swipe", "list", "600" });
             Tap("useButton");
             Player.Run(1f);
             states += ", " + Slots() + " " + DataBank.userModel.ActivePen;
@@ -74,9 +76,9 @@ namespace Game.Tests
         [Fact]
         public void ThePenListShowsEachPensStateOfflineBuyingShowsAnErrorABoughtPenIsUsedAndTheNextLevelDrawsWithIt()
         {
-            Assert.Equal("pen01:CURRENT pen02:BUY pen03:BUY pen04:LOCK, You are using this pen., Finish 3 levels to unlock this pen.,"
+            Assert.Equal("pen01:CURRENT pen02:BUY pen03:BUY pen04:LOCK, You are using this pen., Finish 3 levels to unlock this pen. pen04,"
                 + " ErrorPopup(Clone) No connection. Please check your internet connection and try again.,"
-                + " pen01:UNLOCK pen02:CURRENT pen03:BUY pen04:LOCK 0 pen02, pen01:CURRENT pen02:UNLOCK pen03:BUY pen04:LOCK pen01, drawn 16 line_02",
+                + " pen01:UNLOCK pen02:CURRENT pen03:BUY pen04:LOCK 0 pen02 1, pen01:CURRENT pen02:UNLOCK pen03:BUY pen04:LOCK pen01, drawn 16 line_02",
                 Device.Run<string>((Func<string, string, string>)Pens, server.BaseUrl, dataPath));
             Assert.Equal(0, server.Coins);
             Assert.Equal("pen02", server.ActivePen);
