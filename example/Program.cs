@@ -296,9 +296,7 @@ namespace Example
             var app = ApplicationManager.tryInstance;
             if (app == null) return;
             var popups = app.PopupManager.GetAllOpenedPopups();
-            Popup current = app.PopupManager.CurrentPopup;
-            Console.WriteLine("popups: " + (popups.Count == 0 ? "none" : string.Join(", ", popups.Select(p => p.name.Replace("(Clone)", ""))))
-                + (current != null && !popups.Contains(current) ? " (showing " + current.name.Replace("(Clone)", "") + " over it)" : ""));
+            Console.WriteLine("popups: " + (popups.Count == 0 ? "none" : string.Join(", ", popups.Select(p => p.name.Replace("(Clone)", "")))));
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
                 Console.WriteLine("text " + text.name + ": " + text.text);
             foreach (Toggle toggle in UnityEngine.Object.FindObjectsOfType<Toggle>())
