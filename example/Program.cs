@@ -44,7 +44,7 @@ namespace Example
                 }
                 if (Player.QuitRequested) Console.WriteLine("The game quit.");
             }
-            // as the device ends the app: the game log's writer thread does not end on its own
+            // as the device ends the app
             Environment.Exit(0);
             return 0;
         }

@@ -94,12 +94,16 @@ namespace Garravel
 			newLogPushedToSave = new ManualResetEvent(false);
 			processingLogSaveCompleted = new ManualResetEvent(true);
 			saveThread = new Thread(SaveWorker);
+			// A background thread does not keep the process alive; quitting stops it and closes the
+			// files.
+			saveThread.IsBackground = true;
 			saveThread.Start();
+			Application.quitting += Quit;
 			{
 				var exc = new StackTrace(1);
 				// Skips one frame so the trace starts at whatever triggered the static
 				// constructor.
-				Log(new string[0], LogPriority.Info, string.Format("Game Log Start: {0}", DateTime.UtcNow.ToString("yyyy.MM.dd hh:mm:ss")), exc.ToString());
+				Log(new string[0], LogPriority.Info, string.Format("Game Log Start: {0}", DateTime.UtcNow.ToString("yyyy.MM.dd HH:mm:ss")), exc.ToString());
 			}
 		}
 
@@ -201,6 +205,24 @@ namespace Garravel
 			Save(false);
 		}
 
+		private static void Quit()
+		{
+			// Writes what is buffered, then disables logging so the writer leaves its loop before
+			// the files are closed.
+			Save(true);
+			GameLogConstants.isDisabled = true;
+			newLogPushedToSave.Set();
+			saveThread.Join();
+			if (logFile != null)
+			{
+				logFile.Close();
+			}
+			if (editorLogFile != null)
+			{
+				editorLogFile.Close();
+			}
+		}
+
 		private static void OpenLogFile()
 		{
 			if (logFile != null)
@@ -210,9 +232,9 @@ namespace Garravel
 			}
 			try
 			{
-				// OpenOrCreate does not truncate; the constructor has already moved any old file
-				// away, so writes start on an empty file.
-				logFile = new StreamWriter(new FileStream(GameLogConstants.SharedLogPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read));
+				// The constructor has already moved any old file away, so writes start on an empty
+				// file; if that move failed, they follow the old lines instead of overwriting them.
+				logFile = new StreamWriter(new FileStream(GameLogConstants.SharedLogPath, FileMode.Append, FileAccess.Write, FileShare.Read));
 			}
 			catch (Exception exc)
 			{
@@ -307,7 +329,7 @@ namespace Garravel
 		private static void SaveWorker()
 		{
 			var toWrite = new List<LogEntry>(LOG_INITIAL_SIZE);
-			while (true)
+			while (!GameLogConstants.isDisabled)
 			{
 				lock (threadLog)
 				{

@@ -25,12 +25,12 @@ namespace Garravel
 		
 		public static bool IsLogPriorityEnabled(LogPriority priority)
 		{
-			return (ignoreLogWithPriority & priority) != 0;
+			return (ignoreLogWithPriority & priority) == 0;
 		}
 		
 		public static bool IsLogPriorityDisabled(LogPriority priority)
 		{
-			return (ignoreLogWithPriority & priority) == 0;
+			return (ignoreLogWithPriority & priority) != 0;
 		}
 		
 		public static string SharedLogPath

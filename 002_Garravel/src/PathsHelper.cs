@@ -159,7 +159,14 @@ namespace Garravel
 				// The app folder under external storage is created if missing and kept only if it
 				// exists afterwards.
 				rez = Path.Combine(rez, string.Format("Android/data/{0}/files", bundle));
-				IOUtils.CreateDirectory(rez);
+				try
+				{
+					IOUtils.CreateDirectory(rez);
+				}
+				catch (System.Exception exc)
+				{
+					UnityEngine.Debug.LogException(exc);
+				}
 				if (!Directory.Exists(rez))
 				{
 					rez = null;

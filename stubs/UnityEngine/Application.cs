@@ -32,7 +32,14 @@ namespace UnityEngine
         {
             get { return Player.Online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
         }
-        public static void Quit() { Player.QuitRequested = true; }
+        /// <summary>Raised as the player quits (Application.Quit here).</summary>
+        public static event Action quitting;
+        public static void Quit()
+        {
+            Player.QuitRequested = true;
+            var handler = quitting;
+            if (handler != null) handler();
+        }
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); }
 

@@ -54,6 +54,44 @@ namespace Game.Tests
             Assert.Contains(backups, b => b.EndsWith("00.00.04.txt"));
         }
 
+        static string[] EnabledPriorities(string data)
+        {
+            UnityEngine.StandIn.Player.PersistentDataPath = data;
+            var log = new TaggedGameLog("test");
+            var all = Enum.GetValues<LogPriority>();
+            foreach (LogPriority p in all) log.Log(p, "priority " + p);
+            GameLog.Synchronize();
+            string written = File.ReadAllText(GameLogConstants.SharedLogPath);
+            return new[]
+            {
+                string.Join(" ", all.Where(p => written.Contains("priority " + p))),
+                string.Join(" ", all.Where(GameLogConstants.IsLogPriorityEnabled)),
+                string.Join(" ", all.Where(p => !GameLogConstants.IsLogPriorityDisabled(p))),
+            };
+        }
+
+        [Fact]
+        public void ThePriorityChecksNameThePrioritiesTheLogWrites()
+        {
+            string[] seen = Device.Run<string[]>((Func<string, string[]>)EnabledPriorities, dataPath);
+            Assert.Equal(new[] { "Assert Exception Error Warning Info" }, seen.Distinct());
+        }
+
+        static string LogAndQuit(string data)
+        {
+            UnityEngine.StandIn.Player.PersistentDataPath = data;
+            new TaggedGameLog("test").Log("last words");
+            Application.Quit();
+            using (var file = new FileStream(GameLogConstants.SharedLogPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                return new StreamReader(file).ReadToEnd();
+        }
+
+        [Fact]
+        public void QuittingWritesWhatIsLeftAndClosesTheLog()
+        {
+            Assert.Contains("last words", Device.Run<string>((Func<string, string>)LogAndQuit, dataPath));
+        }
+
         [Fact]
         public void AnglesFromUpTurnClockwiseASetIsSharedAndAPopupLeavesItsParentKeepingItsLocalPlace()
         {
