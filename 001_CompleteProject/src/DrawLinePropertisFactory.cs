@@ -84,21 +84,21 @@ public class DrawLinePropertisFactory
 	}
 
 	/// <summary>
-	/// Returns the entry at the cursor, then advances it. When the cursor reaches Count it resets
-	/// to 0 and returns entry 0. With 9 entries, calls after reset yield 0,1,…,8, then 0 again.
+	/// Returns the entry at the cursor, then advances it. When the cursor reaches Count it returns
+	/// entry 0 and moves on to 1. With 9 entries, calls after reset yield 0,1,…,8, then 0,1 again.
 	/// </summary>
 	public LinePropertis GetNextLinePropertis()
 	{
-		return DrawLinePropertisFactory._linePropertis[(DrawLinePropertisFactory._index != DrawLinePropertisFactory._linePropertis.Count) ? DrawLinePropertisFactory._index++ : (DrawLinePropertisFactory._index = 0)];
+		return DrawLinePropertisFactory._linePropertis[(DrawLinePropertisFactory._index != DrawLinePropertisFactory._linePropertis.Count) ? DrawLinePropertisFactory._index++ : (DrawLinePropertisFactory._index = 1) - 1];
 	}
 
 	/// <summary>
 	/// Returns the entry at the cursor, then steps back. At 0, or at any out-of-range cursor, it
-	/// jumps to the last entry: from 0 it returns 8 and leaves the cursor at 8.
+	/// jumps to the last entry: from 0 it returns 8 and leaves the cursor at 7.
 	/// </summary>
 	public LinePropertis GetPrevLinePropertis()
 	{
-		return DrawLinePropertisFactory._linePropertis[(DrawLinePropertisFactory._index != 0 && DrawLinePropertisFactory._index < DrawLinePropertisFactory._linePropertis.Count) ? DrawLinePropertisFactory._index-- : (DrawLinePropertisFactory._index = DrawLinePropertisFactory._linePropertis.Count - 1)];
+		return DrawLinePropertisFactory._linePropertis[(DrawLinePropertisFactory._index != 0 && DrawLinePropertisFactory._index < DrawLinePropertisFactory._linePropertis.Count) ? DrawLinePropertisFactory._index-- : (DrawLinePropertisFactory._index = DrawLinePropertisFactory._linePropertis.Count - 2) + 1];
 	}
 
 	/// <summary>

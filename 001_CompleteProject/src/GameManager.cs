@@ -445,6 +445,8 @@ public class GameManager : MonoBehaviour
         exitButton.onClick.RemoveAllListeners();
         replayButton.onClick.RemoveAllListeners();
         hintButton.onClick.RemoveAllListeners();
+        // Leaving ends the round, so a dot falling out before the scene unloads sends no second result.
+        this._finished = true;
         if (this.dotsHandler != null)
         {
             foreach (DotController dot in this.dotsHandler)

@@ -65,6 +65,7 @@ public class LevelBuilder : MonoBehaviour
             // All sprites in the theme atlas are loaded. A missing background or border key, or a
             // duplicate sprite name, throws, and the catch only logs it, so the border may keep
             // its earlier value.
+            dictSprites.Clear();
             Sprite[] spriteLevel = Resources.LoadAll<Sprite>("Atlas/" + worldPrefix);
             foreach (Sprite s in spriteLevel)
             {

@@ -214,10 +214,10 @@ public class LevelEditorManager : MonoBehaviour
 		// check.
 		JSONObject dotsData = jsonData.GetField (LevelJsonConst.DOTS_ARRAY);
 		for (i = 0; i < dotsData.Count; i++) {
-			int posx;
-			dotsData [i].GetField (out posx, LevelJsonConst.DOT_POS_X, 0);
-			int posy;
-			dotsData [i].GetField (out posy, LevelJsonConst.DOT_POS_Y, 0);
+			float posx;
+			dotsData [i].GetField (out posx, LevelJsonConst.DOT_POS_X, 0f);
+			float posy;
+			dotsData [i].GetField (out posy, LevelJsonConst.DOT_POS_Y, 0f);
 			tmpLevelDef.dotsPosition.Add (new Vector2 (posx, posy));
 		}
 		//Complete Hint

@@ -37,10 +37,12 @@ public class LevelEditorScreenshotManager : MonoBehaviour
 			var bytes = screenshot.EncodeToPNG ();
 			var filename = Application.persistentDataPath + "/Level_" + levelName + ".png";
 			File.WriteAllBytes (filename, bytes);
+			Destroy (screenshot);
 			Debug.Log ("Screenshot saved");
 		} catch {
 			Debug.Log ("Screenshot failed");
 		}
+		Destroy (rt);
 	}
 
 	/// <summary>

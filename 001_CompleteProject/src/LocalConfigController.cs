@@ -16,9 +16,8 @@ public class LocalConfigController
 			FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
 			StreamReader streamReader = new StreamReader(fileStream);
 			string result = null;
-			// Only the first line is read, so the saved data must be a single line, which
-			// WriteLine produces.
-			result = streamReader.ReadLine();
+			// The whole file is read, so a config JSON with line breaks loads whole.
+			result = streamReader.ReadToEnd();
 			streamReader.Close();
 			fileStream.Close();
 			return result;
@@ -37,11 +36,11 @@ public class LocalConfigController
 		{
 			string filePath = GetAssetPath() + "config.json";
 			// FileMode.Create truncates, so each save fully replaces the previous content.
-			FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
-			StreamWriter streamWriter = new StreamWriter(fileStream);
-			streamWriter.WriteLine(currentData);
-			streamWriter.Close();
-			fileStream.Close();
+			using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+			using (StreamWriter streamWriter = new StreamWriter(fileStream))
+			{
+				streamWriter.WriteLine(currentData);
+			}
 		}
 		catch (Exception)
 		{

@@ -12,7 +12,7 @@ public class PhysicsConfig : ScriptableObject {
     public UnityEditorSpacer physics2DSettings;
 
     [CustomTooltip("Gravity")]
-    public Vector2 gravity = new Vector2(0, 9.81f);
+    public Vector2 gravity = new Vector2(0, -9.81f);
     [CustomTooltip("Any collisions with a relative linear velocity below this threshold will be treated as inelastic.")]
     public float velocityThreshold = 1;
 

@@ -31,16 +31,15 @@ public class ResourceDescription  {
 
     public ResourceDescription(JSONObject currentObject)
        {
-        // One variable is reused for every field, so a missing key carries over the value read
-        // just before it. For example, with no "description" key, description becomes the typeId.
+        // One variable is reused for every field; a missing key leaves that field empty.
         string value = string.Empty;
-        currentObject.GetField(ref value, NAME, null);
+        currentObject.GetField(out value, NAME, string.Empty);
         this.name = value;
-        currentObject.GetField(ref value, TYPE_ID, null);
+        currentObject.GetField(out value, TYPE_ID, string.Empty);
         this.typeId = value;
-        currentObject.GetField(ref value, DESCRIPTION, null);
+        currentObject.GetField(out value, DESCRIPTION, string.Empty);
         this.description = value;
-        currentObject.GetField(ref value, GENERIC_VIEW, null);
+        currentObject.GetField(out value, GENERIC_VIEW, string.Empty);
         this.genericView = value;
 
         if(currentObject[BEHAVIOUR_LIST] != null)

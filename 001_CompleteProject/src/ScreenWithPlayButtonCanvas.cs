@@ -15,8 +15,7 @@ public class ScreenWithPlayButtonCanvas : MonoBehaviour, IMainManuCanvas
 	}
 
 	/// <summary>
-	/// Each call adds another listener to every button, but Hide removes only the play button's
-	/// listeners.
+	/// Each call adds a listener to every button; Hide removes them all.
 	/// </summary>
 	public void Show(MainMenuController mainMenuController)
 	{
@@ -36,6 +35,8 @@ public class ScreenWithPlayButtonCanvas : MonoBehaviour, IMainManuCanvas
 	public void Hide()
 	{
 		playButton.onClick.RemoveAllListeners();
+		resetAchievements.onClick.RemoveAllListeners();
+		unlockAllLevelsButton.onClick.RemoveAllListeners();
 	}
 
 }

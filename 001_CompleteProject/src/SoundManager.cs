@@ -204,7 +204,7 @@ using UnityEngine;
 		float time = Time.unscaledTime;
 		
 		// If the sound has already been played within the minimum allowed time, exit.
-		if (mLastClip == clip && mLastTimestamp + 0.1f > time)
+		if (mLastClip == clip && mLastTimestamp + lockDelay > time)
 			return null;
 			
 		mLastClip = clip;

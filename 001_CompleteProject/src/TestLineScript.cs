@@ -68,6 +68,7 @@ public class TestLineScript : MonoBehaviour
 
     void Update()
     {
+        deltaTime = Time.unscaledDeltaTime;
         if (Input.GetKeyDown(KeyCode.Z))
         {
             AddNext();

@@ -5,6 +5,9 @@ using DG.Tweening;
 [ExecuteInEditMode]
 public class TiledObestacle : MonoBehaviour {
 	void Start() {
+		if (GetComponent<UICircle>().material.mainTexture == null) {
+			return;
+		}
 		GetComponent<UICircle>().material.SetTextureScale("_MainTex", new Vector2(2, 2));
 		var kf = (GetComponent<RectTransform>().sizeDelta[0] / GetComponent<UICircle>().material.mainTexture.width);
 		GetComponent<UICircle>().material.SetTextureScale("_MainTex", new Vector2(2 * kf, 2 * kf));

@@ -220,8 +220,8 @@ public class UserModelConst {
     }
     
     /// <summary>
-    /// Reads only the first line, which is enough because SaveLocalConfing writes the JSON with a
-    /// single WriteLine. Returns null if the file is missing or unreadable.
+    /// Reads the whole file, so a profile JSON with line breaks loads whole. Returns null if the
+    /// file is missing or unreadable.
     /// </summary>
     public static string LoadLocalConfig()
     {
@@ -232,7 +232,7 @@ public class UserModelConst {
             StreamReader sr = new StreamReader(fileIn);
 
             String currentData = null;
-            currentData = sr.ReadLine();
+            currentData = sr.ReadToEnd();
 
             sr.Close();
             fileIn.Close();
@@ -251,13 +251,11 @@ public class UserModelConst {
         {
             String pathToFile = GetAssetPath() + "userConfig.json";
             // FileMode.Create truncates the old file, so each save replaces the whole cache.
-            FileStream fileOut = new FileStream(pathToFile, FileMode.Create, FileAccess.Write);
-            StreamWriter sw = new StreamWriter(fileOut);
-
-            sw.WriteLine(currentData);
-
-            sw.Close();
-            fileOut.Close();
+            using (FileStream fileOut = new FileStream(pathToFile, FileMode.Create, FileAccess.Write))
+            using (StreamWriter sw = new StreamWriter(fileOut))
+            {
+                sw.WriteLine(currentData);
+            }
         }
         catch (Exception e)
         {
