@@ -94,8 +94,8 @@ public class CommunicationManager : MonoBehaviour {
         Debug.Log("RUN CALL " + call.apiUrl);
         // Both coroutines are started by name, so StopAllCoroutines in StopCall cancels whichever
         // of the two is still running.
-		// The timeout starts first, so a call that ends at once inside IRunCall stops its own
-		// timeout and leaves none behind.
+        // The timeout starts first, so a call that ends at once inside IRunCall stops its own
+        // timeout and leaves none behind.
 		StartCoroutine("IStartTimeOut");
         StartCoroutine("IRunCall");
 	}

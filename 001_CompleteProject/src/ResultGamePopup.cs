@@ -179,7 +179,7 @@ public class ResultGamePopup : InGamePopup
 			coin.transform.parent = transform;
 			coin.transform.position = coinStartTransform.position;
 			coin.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.4f);
-			coin.transform.DOLocalMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
+			coin.transform.DOMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
 			{
 				Garravel.MonoSingleton<SoundManager>.instance.PlaySound(SoundType.ui_coin_counter);
 				Destroy(coin);
