@@ -64,7 +64,7 @@ public class ProgressBarController : MonoBehaviour {
             _destinationValue = newValue;
             _currentValue = progressBarImage.fillAmount;
             _valueToAdd = _destinationValue - _currentValue;
-            _offset = Mathf.Abs(_valueToAdd) / ((30 * _countingTime) / 1000);
+            _offset = Mathf.Abs(_valueToAdd) / ((30 * _countingTime) / 1000f);
             _offset = Mathf.Max(0.15f, _offset);
         }
     }
