@@ -9,13 +9,13 @@ public class AchivmentManager : MonoBehaviour
 	public const string LEVEL_FINISHED = "level_finished_";
 	public const string WORLD_FINISHED = "world_finished_";
 
-	public void UpdateAchivmentStatus(string achivment, bool completed, int index)
+	public void UpdateAchivmentStatus(string achievement, bool completed, int index)
 	{
-		Social.ReportProgress(achivment + index, completed ? 100.0 : 0.0, success =>
+		Social.ReportProgress(achievement + index, completed ? 100.0 : 0.0, success =>
 		{
 			if (!success)
 			{
-				Debug.Log("Achivment not reported: " + achivment + index);
+				Debug.Log("Achivment not reported: " + achievement + index);
 			}
 		});
 	}

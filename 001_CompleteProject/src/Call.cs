@@ -75,8 +75,7 @@ public class Call
                         // first.
                         failed(data);
                     }
-                    ShowBasePopupCommand cmd = new ShowBasePopupCommand(PopupNames.MULTISESSION_POPUP, I2.Loc.ScriptLocalization.Get("ERROR_OTHER_SESSION_ACTIVE"));
-                    cmd.Execute(null);
+                    new ShowBasePopupCommand(PopupNames.MULTISESSION_POPUP, I2.Loc.ScriptLocalization.Get("ERROR_OTHER_SESSION_ACTIVE")).Execute(null);
                     return;
                 }
             }
@@ -113,10 +112,7 @@ public class Call
     {
         if (CommunicationManager.SESSION_ID == null)
             return string.Empty;
-        string sessionId = string.Empty;
-
         int sessionStart = CommunicationManager.SESSION_ID.IndexOf('=') + 1;
-        sessionId = CommunicationManager.SESSION_ID.Substring(sessionStart);
-        return sessionId;
+        return CommunicationManager.SESSION_ID.Substring(sessionStart);
     }
 }

@@ -39,10 +39,10 @@ public class CallOffline : Call
 
         jsonObject.AddField("levels", jsonArray);
 
-        foreach (FinishLevel json in levels)
+        foreach (FinishLevel level in levels)
         {
             // Each finished level adds an entry of its name and timestamp.
-            jsonArray.AddField(json.levelName, json.timestamp);
+            jsonArray.AddField(level.levelName, level.timestamp);
         }
 
         #endregion

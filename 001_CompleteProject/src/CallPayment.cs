@@ -22,11 +22,11 @@ public class CallPayment : Call
         apiUrl = CommunicationManager.API_URL + "payment/android" + CommunicationManager.SESSION_ID;
 
         callParams.Add("id", transactionId);
-        JSONNode n0 = SimpleJSON.JSON.Parse(receipt);
-        JSONNode n1 = SimpleJSON.JSON.Parse(n0["Payload"].Value);
+        JSONNode receiptJson = SimpleJSON.JSON.Parse(receipt);
+        JSONNode payload = SimpleJSON.JSON.Parse(receiptJson["Payload"].Value);
         JSONNode entry = new JSONClass();
-        entry.Add("signature", n1["signature"].Value);
-        entry.Add("jsonData", n1["json"].Value);
+        entry.Add("signature", payload["signature"].Value);
+        entry.Add("jsonData", payload["json"].Value);
         // The signature and data are packed into one escaped JSON string sent as the entry field.
         callParams.Add("entry", JSONNode.Escape(entry.ToString()));
         PrepareJson();
@@ -50,11 +50,11 @@ public class CallPayment : Call
             // response counts as failure.
             if (n[UserModelConst.RESPONSE][BOUGHT_ITEMS] != null)
             {
-                JSONArray arr = n[UserModelConst.RESPONSE][BOUGHT_ITEMS].AsArray;
+                JSONArray boughtItems = n[UserModelConst.RESPONSE][BOUGHT_ITEMS].AsArray;
                 bool bought = false;
-                foreach (JSONNode json in arr)
+                foreach (JSONNode item in boughtItems)
                 {
-                    if (json.Value == desc.purchaseBehavior.externalShopId)
+                    if (item.Value == desc.purchaseBehavior.externalShopId)
                     {
                         bought = true;
                     }

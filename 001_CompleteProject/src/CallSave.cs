@@ -50,15 +50,15 @@ public class CallSave : Call
 	private void GenerateHash(string typeId, int softValue, int result)
 	{
 		string sessionId = GetSessionId();
-		var list = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
-		list.Add(new System.Collections.Generic.KeyValuePair<string, string>("result", result.ToString()));
-		list.Add(new System.Collections.Generic.KeyValuePair<string, string> (SHAHelper.SALT_KEY, SHAHelper.SALT_VALUE));
-		list.Add(new System.Collections.Generic.KeyValuePair<string, string>("session", sessionId));
-		list.Add(new System.Collections.Generic.KeyValuePair<string, string>("typeId", typeId));
-		list.Add(new System.Collections.Generic.KeyValuePair<string, string> (SHAHelper.SALT_KEY, SHAHelper.SALT_VALUE));
-		list.Add(new System.Collections.Generic.KeyValuePair<string, string>("reward", softValue.ToString()));
-		list.Add(new System.Collections.Generic.KeyValuePair<string, string>("session", sessionId));
+		var valuePairs = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
+		valuePairs.Add(new System.Collections.Generic.KeyValuePair<string, string>("result", result.ToString()));
+		valuePairs.Add(new System.Collections.Generic.KeyValuePair<string, string> (SHAHelper.SALT_KEY, SHAHelper.SALT_VALUE));
+		valuePairs.Add(new System.Collections.Generic.KeyValuePair<string, string>("session", sessionId));
+		valuePairs.Add(new System.Collections.Generic.KeyValuePair<string, string>("typeId", typeId));
+		valuePairs.Add(new System.Collections.Generic.KeyValuePair<string, string> (SHAHelper.SALT_KEY, SHAHelper.SALT_VALUE));
+		valuePairs.Add(new System.Collections.Generic.KeyValuePair<string, string>("reward", softValue.ToString()));
+		valuePairs.Add(new System.Collections.Generic.KeyValuePair<string, string>("session", sessionId));
 
-		hash = SHAHelper.GenerateHash(list.ToArray());
+		hash = SHAHelper.GenerateHash(valuePairs.ToArray());
 	}
 }

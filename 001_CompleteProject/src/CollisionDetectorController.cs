@@ -44,7 +44,7 @@ public class CollisionDetectorController : MonoBehaviour {
     /// Keyed by the line that forced this one continuous, so a source counts once; forceContinuous
     /// tracks the entry count.
     /// </summary>
-    private Dictionary<CollisionDetectorController, float> forceContinousSources = new Dictionary<CollisionDetectorController, float>(64);
+    private Dictionary<CollisionDetectorController, float> forceContinuousSources = new Dictionary<CollisionDetectorController, float>(64);
     private Rigidbody2D rigid;
     private int amountOfSwitches;
     private int forceContinuous;
@@ -157,8 +157,8 @@ public class CollisionDetectorController : MonoBehaviour {
     }
 
     void ForceSwitchToContinuous(CollisionDetectorController other) {
-        if (!IsHank() && !forceContinousSources.ContainsKey(other)) {
-            forceContinousSources.Add(other, Time.realtimeSinceStartup);
+        if (!IsHank() && !forceContinuousSources.ContainsKey(other)) {
+            forceContinuousSources.Add(other, Time.realtimeSinceStartup);
             forceContinuous++;
             SwitchToContinuous();
             // Each forced switch undoes itself after 0.1 s even when no trigger exit arrives.
@@ -167,8 +167,8 @@ public class CollisionDetectorController : MonoBehaviour {
     }
 
     void UndoForceSwitchToContinuous(CollisionDetectorController other) {
-        if (forceContinousSources.ContainsKey(other)) {
-            forceContinousSources.Remove(other);
+        if (forceContinuousSources.ContainsKey(other)) {
+            forceContinuousSources.Remove(other);
             forceContinuous--;
             // After the last source leaves, the mode falls back to what the current speed calls
             // for.
@@ -188,8 +188,7 @@ public class CollisionDetectorController : MonoBehaviour {
 
     void SwitchToContinuous() {
         if (forceContinuous > 0 || shouldBeContinuousBecauseSpeed) {
-            bool isHank = IsHank();
-            if (!isHank) {
+            if (!IsHank()) {
                 if (rigid.collisionDetectionMode != CollisionDetectionMode2D.Continuous) {
                     rigid.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
                 }
@@ -253,7 +252,7 @@ public class CollisionDetectorController : MonoBehaviour {
         if (lineTriggersForContinuous && enabled && collision.gameObject.tag.Contains("line"))
         {
             var otherDetector = collision.gameObject.GetComponent<CollisionDetectorController>();
-            if (otherDetector && otherDetector.enabled  && forceContinousSources.ContainsKey(otherDetector))
+            if (otherDetector && otherDetector.enabled  && forceContinuousSources.ContainsKey(otherDetector))
             {
                 // An actual collision with the forcing line ends the forced state at the next
                 // delayed call instead of after 0.1 s.

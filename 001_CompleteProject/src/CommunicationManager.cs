@@ -70,7 +70,7 @@ public class CommunicationManager : MonoBehaviour {
     private Call currentCall;
     private WWW www;
     private WWWForm wwwForm;
-    private string currentWWW;
+    private string currentUrl;
 
     static Dictionary<string, string> headers;
 
@@ -103,32 +103,31 @@ public class CommunicationManager : MonoBehaviour {
 
     IEnumerator IRunCall()
     {
-        bool sessionAvaliable = true;
+        bool sessionAvailable = true;
         // A call that needs a session fails at once while no cookie has been captured yet, and it
         // is not retried.
         if(currentCall.requiredSession && SESSION_ID == null)
         {
-            sessionAvaliable = false;
+            sessionAvailable = false;
         }
-        if (NetworkIsAvaliable() && sessionAvaliable)
+        if (NetworkIsAvaliable() && sessionAvailable)
         {
             wwwForm = new WWWForm();
 
-            currentWWW = currentCall.apiUrl;
+            currentUrl = currentCall.apiUrl;
 			
             // Calls that are not loadJson are POSTed as UTF-8 JSON with the shared headers.
             // loadJson calls are a plain GET with no headers.
             if (!currentCall.loadJson)
             {
-                string ourPostData = currentCall.jsonString;
-                Byte[] pData = System.Text.Encoding.UTF8.GetBytes(ourPostData);
+                Byte[] postData = System.Text.Encoding.UTF8.GetBytes(currentCall.jsonString);
 
-                www = new WWW(currentWWW, pData, headers);
+                www = new WWW(currentUrl, postData, headers);
             }
             else
             {
 
-                www = new WWW(currentWWW);
+                www = new WWW(currentUrl);
             }
             while (www != null && !www.isDone)
             {
@@ -209,8 +208,6 @@ public class CommunicationManager : MonoBehaviour {
 
     public static bool NetworkIsAvaliable()
 	{
-		bool result;
-		
 		// The result of TestConnection is ignored, and only an exception from it counts as
 		// offline.
 		if (Application.internetReachability != NetworkReachability.NotReachable)
@@ -227,9 +224,8 @@ public class CommunicationManager : MonoBehaviour {
 		}
 		else
 		{
-			result = false;
+			return false;
 		}
-		return result;
 	}
 
 
@@ -239,9 +235,7 @@ public class CommunicationManager : MonoBehaviour {
 		// standard Unix timestamp.
 		DateTime utc0 = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
 		
-		double utcTimeStamp = (DateTime.UtcNow - utc0).TotalSeconds;
-		
-		return utcTimeStamp;
+		return (DateTime.UtcNow - utc0).TotalSeconds;
 	}
 	private bool processing = false;
 

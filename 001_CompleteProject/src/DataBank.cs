@@ -165,11 +165,11 @@ public class DataBank
     // Resourcee Item by behavior list
     private Dictionary<string, List<ResourceItem>> resourceItemsByBehaviour = new Dictionary<string, List<ResourceItem>>();
 
-    public List<ResourceItem> getResourceItemsByBehaviour(string behavourName)
+    public List<ResourceItem> getResourceItemsByBehaviour(string behaviourName)
     {
-        if (resourceItemsByBehaviour.ContainsKey(behavourName))
+        if (resourceItemsByBehaviour.ContainsKey(behaviourName))
         {
-            return resourceItemsByBehaviour[behavourName];
+            return resourceItemsByBehaviour[behaviourName];
         }
         else return new List<ResourceItem>();
     }
@@ -182,8 +182,7 @@ public class DataBank
 
     public ResourceItem AddResourceItemByDescription(ResourceDescription desc, int amount = 1)
     {
-        ResourceItem resItem = new ResourceItem(desc);
-        return AddResourceItem(resItem, amount);
+        return AddResourceItem(new ResourceItem(desc), amount);
     }
 
     /// <summary>
