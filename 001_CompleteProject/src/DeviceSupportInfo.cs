@@ -44,7 +44,7 @@ public class DeviceSupportInfo : MonoBehaviour
     /// </summary>
     public void Check()
     {
-        checkResoultion();
+        checkResolution();
         checkLayout();
     }
 
@@ -106,7 +106,7 @@ public class DeviceSupportInfo : MonoBehaviour
     /// one that is no shorter than the previous pick, not taller than the screen, and within the
     /// device's texture and memory limits.
     /// </summary>
-    void checkResoultion()
+    void checkResolution()
     {
         _graphicPrefix = _highestResolutionPrefix;
 
@@ -127,11 +127,11 @@ public class DeviceSupportInfo : MonoBehaviour
 			// The first tier the hardware can support is accepted even when taller than the
 			// screen, so a small screen still gets a tier. Because of the previousHeight check,
 			// tiers should be added from shortest to tallest.
-			bool isResultionFit = (currentHeight >= itemHeight || firstTime)
+			bool isResolutionFit = (currentHeight >= itemHeight || firstTime)
                                             && (previousHeight <= itemHeight && maxTextureSize >= requiredTextureSize)
                                             && systemMemSize >= requiredSystemMemSize;
 
-            if (isResultionFit)
+            if (isResolutionFit)
             {
                 firstTime = false;
                 previousHeight = itemHeight;

@@ -12,7 +12,7 @@ public class DotController : MonoBehaviour
     private CircleCollider2D _collider;
     public event DotControllerEvent findDots;
     public bool checkCollision;
-    private bool findOtherDot = false;
+    private bool foundOtherDot = false;
 
     void Awake()
     {
@@ -41,11 +41,11 @@ public class DotController : MonoBehaviour
 
     void OnCollisionEnter2D(Collision2D coll)
     {
-        // findOtherDot latches, so findDots fires at most once per dot even across repeated
+        // foundOtherDot latches, so findDots fires at most once per dot even across repeated
         // contacts.
-        if (checkCollision && !findOtherDot && coll.gameObject.tag == TAG_DOT)
+        if (checkCollision && !foundOtherDot && coll.gameObject.tag == TAG_DOT)
         {
-            findOtherDot = true;
+            foundOtherDot = true;
             if (findDots != null)
             {
                 findDots(this); 
@@ -56,15 +56,15 @@ public class DotController : MonoBehaviour
     public void LoseParticle()
     {
         // The main dot uses the "_croc" variant of the particle prefab.
-        GameObject particleObject = Resources.Load("Particles/LooseParticles" + (isMainDot == true ? "_croc" : string.Empty)) as GameObject;
-        GameObject prab = GameObject.Instantiate(particleObject) as GameObject;
-        prab.transform.position = this.gameObject.transform.position;
-        ParticleSystem ps = prab.GetComponent<ParticleSystem>();
+        GameObject particlePrefab = Resources.Load("Particles/LooseParticles" + (isMainDot == true ? "_croc" : string.Empty)) as GameObject;
+        GameObject particleInstance = GameObject.Instantiate(particlePrefab);
+        particleInstance.transform.position = this.gameObject.transform.position;
+        ParticleSystem ps = particleInstance.GetComponent<ParticleSystem>();
         ParticleSystem.VelocityOverLifetimeModule velocity = ps.velocityOverLifetime;
         // Particles fly opposite to the dot's motion, with each axis capped at 50 in magnitude.
         velocity.x = -1 * Mathf.Clamp(Mathf.Abs(this.GetComponent<Rigidbody2D>().velocity.x), 0, 50) * Mathf.Sign(this.GetComponent<Rigidbody2D>().velocity.x);
         velocity.y = -1 * Mathf.Clamp(Mathf.Abs(this.GetComponent<Rigidbody2D>().velocity.y), 0, 50) * Mathf.Sign(this.GetComponent<Rigidbody2D>().velocity.y);
-        prab.GetComponent<ParticleSystem>().Emit(40);
+        particleInstance.GetComponent<ParticleSystem>().Emit(40);
     }
 
     public delegate void DotControllerEvent(DotController dot);
@@ -72,8 +72,6 @@ public class DotController : MonoBehaviour
     public float Eat(DotController other)
     {
         // SafeComponent returns the DotEatAnimation, which Eat then drives.
-        var component = this.gameObject.SafeComponent<DotEatAnimation>();
-
-        return component.Eat(other);
+        return this.gameObject.SafeComponent<DotEatAnimation>().Eat(other);
     }
 }

@@ -37,7 +37,7 @@ public class DotEatAnimation : MonoBehaviour
 
         // When the eaten dot lies to the right, the eater is mirrored on X so it faces its target.
         bool isRight = dot_0RT.position.x < dot_1RT.position.x;
-        float radius = dot_0RT.rect.height;
+        float dotHeight = dot_0RT.rect.height;
 		float width = dot_0RT.rect.width;
 
 		float moveLocalToDur = 0.3f;
@@ -59,11 +59,11 @@ public class DotEatAnimation : MonoBehaviour
             dot_0RT.localScale = currentScale;
         }
 
-        float height = radius * 1.5f;
+        float jumpHeight = dotHeight * 1.5f;
         // The landing spot is one dot width short of the target on the near side, not its center.
         Vector3 finalPos = dot_1RT.localPosition + (isRight ? Vector3.left : Vector3.right) * width;
         // The arc peak sits halfway between start and landing, raised by 1.5 times the dot height.
-        Vector3 parabolaPos = Vector3.Lerp(dot_0RT.localPosition, finalPos, 0.5f) + Vector3.up * height;
+        Vector3 parabolaPos = Vector3.Lerp(dot_0RT.localPosition, finalPos, 0.5f) + Vector3.up * jumpHeight;
 
 
         Garravel.Sequence seq = Garravel.Sequence.Get(new Garravel.FiniteTimeAction[]
@@ -80,7 +80,7 @@ public class DotEatAnimation : MonoBehaviour
         float dirRotationCount = 1f;
         // Spins one full turn clockwise plus the current Z angle, over the 0.7 s of both move legs
         // together.
-        var rotate = EaseSineInOut.Get(RotateBy.Get(-Vector3.forward * (360f * dirRotationCount + currentRotation), eatAnimationDur)); ;
+        var rotate = EaseSineInOut.Get(RotateBy.Get(-Vector3.forward * (360f * dirRotationCount + currentRotation), eatAnimationDur));
 
         // Both factors are 1, so the scale sequence only holds the current scale for its length.
         float scaleX1 = 1f;
@@ -109,8 +109,7 @@ public class DotEatAnimation : MonoBehaviour
 	{
 		if (this && anim && eatClip)
 		{
-			var animGO = anim.gameObject;
-			animGO.SetActive (true);
+			anim.gameObject.SetActive (true);
             dot_2_in_animation.SetActive(false);
 		}
 	}

@@ -38,7 +38,6 @@ public class DrawLine : MonoBehaviour {
     {
         currentLinePropertis = linePropertis;
 
-        var ratio = (float)Screen.width / (float)Screen.height;
         currentLineThickness = linePropertis.lineThickness;
         _drawLineManager = drawLineManager;
 
@@ -49,10 +48,10 @@ public class DrawLine : MonoBehaviour {
         rigidbody2d = this.gameObject.GetComponent<Rigidbody2D>();
         startDrawLine = false;
 
-        PreapareHelperLine();
+        PrepareHelperLine();
     }
 
-    private void PreapareHelperLine()
+    private void PrepareHelperLine()
     {
         helperLine.LineThickness = currentLineThickness;
     }
@@ -104,7 +103,7 @@ public class DrawLine : MonoBehaviour {
     /// </summary>
     private void CreateColliders()
     {
-        var vector2 = new System.Collections.Generic.List<Vector2>();
+        var outlinePoints = new System.Collections.Generic.List<Vector2>();
         float m = 0;
 
         var length = colliderPoints.Length;
@@ -126,13 +125,13 @@ public class DrawLine : MonoBehaviour {
 
             float p = (float)i / (float)(length - 1);
             // Start and end values are equal, so the thickness is constant along the line.
-            var currentThcknss = Mathf.Lerp(currentLineThickness, currentLineThickness, p);
+            var currentThickness = Mathf.Lerp(currentLineThickness, currentLineThickness, p);
 
-            vector2.Add(new Vector2(colliderPoints[i].x + currentThcknss / 2 * cosM, colliderPoints[i].y + currentThcknss / 2 * sinM));
-            vector2.Insert(0, new Vector2(colliderPoints[i].x - currentThcknss / 2 * cosM, colliderPoints[i].y - currentThcknss / 2 * sinM));
+            outlinePoints.Add(new Vector2(colliderPoints[i].x + currentThickness / 2 * cosM, colliderPoints[i].y + currentThickness / 2 * sinM));
+            outlinePoints.Insert(0, new Vector2(colliderPoints[i].x - currentThickness / 2 * cosM, colliderPoints[i].y - currentThickness / 2 * sinM));
         }
 
-        polygonCollider.SetPath(0, vector2.ToArray());
+        polygonCollider.SetPath(0, outlinePoints.ToArray());
     }
 
     public void Stop()
@@ -145,10 +144,9 @@ public class DrawLine : MonoBehaviour {
         iLine.AddPointToLine(points);
     }
 
-    private void DrawHelperLine(Vector2 currenPoint)
+    private void DrawHelperLine(Vector2 currentPoint)
     {
-        Vector2[] i = new Vector2[] { _lastCorrectPoint, currenPoint };
-        helperLine.Points = i;
+        helperLine.Points = new Vector2[] { _lastCorrectPoint, currentPoint };
     }
 
     private void CleanHelperLine(bool destroy = false)

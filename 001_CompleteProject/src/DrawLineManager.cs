@@ -149,7 +149,7 @@ public class DrawLineManager : MonoBehaviour
     /// With no line object, meaning at most two points, the press counts as a dot tap, unless the
     /// drag ended inside a collision.
     /// </summary>
-    private void FinshDraw()
+    private void FinishDraw()
     {
         if (_drawActive)
         {
@@ -295,7 +295,7 @@ public class DrawLineManager : MonoBehaviour
 
         if (Input.GetMouseButtonUp(0))
         {
-            FinshDraw();
+            FinishDraw();
         }
 
         // DEBUG

@@ -50,7 +50,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
     private int bitsWidth;
 
     //Cache, its valuse determine whether the associated pixel has been rendered
-    private BitArray arr;
+    private BitArray renderedPixels;
 
     //Cache, its values determine whether an associated "region" is already checked or not
     private BitArray regLut;
@@ -90,24 +90,24 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
     {
         // Buffers are reused when the size matches, so repeated drawings of the same size allocate
         // nothing.
-        int len = width * height * bits;
-        if (arr != null && arr.Count == len)
+        int pixelCount = width * height * bits;
+        if (renderedPixels != null && renderedPixels.Count == pixelCount)
         {
-            arr.SetAll(false);
+            renderedPixels.SetAll(false);
         }
         else
         {
-            arr = new BitArray(len);
+            renderedPixels = new BitArray(pixelCount);
         }
 
-        int len2 = regWidth * regHeight;
-        if (regLut != null && regLut.Count == len2)
+        int regionCount = regWidth * regHeight;
+        if (regLut != null && regLut.Count == regionCount)
         {
             regLut.SetAll(false);
         }
         else
         {
-            regLut = new BitArray(len2);
+            regLut = new BitArray(regionCount);
         }
     }
     /// <summary>
@@ -144,7 +144,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
             }
         }
 
-        arr.SetAll(false);
+        renderedPixels.SetAll(false);
         regLut.SetAll(false);
     }
 
@@ -197,11 +197,11 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
             data.Add(new int4(sx, sy, 0, -1));
         }
 
-        List<bool> actived = new List<bool>();
+        List<bool> accepted = new List<bool>();
 
         GetStartPointInRegion(regX, regY, data);
 
-        bool bigger = false;
+        bool foundAnyPath = false;
         for (int i = 0, len = data.Count; i < len; i++)
         {
             int4 d = data[i];
@@ -209,7 +209,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
             // Each seed traces into the shared buffer; when the buffer is kept it is replaced, so
             // kept lists are never overwritten by a later seed.
             bool gotPath = GetPathInRegion(d, regX, regY, linePointsBuffer);
-            bigger |= gotPath;
+            foundAnyPath |= gotPath;
 
             if (gotPath && linePointsBuffer.Count > 2)
             {
@@ -219,7 +219,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
                 for (int j = 0; j < i; j++)
                 {
                     int4 d2 = data[j];
-                    if (actived[j] && linePointsBuffer.Contains(new Vector3(d2.sx, d2.sy, 0)))
+                    if (accepted[j] && linePointsBuffer.Contains(new Vector3(d2.sx, d2.sy, 0)))
                     {
                         skip = true;
                         break;
@@ -228,11 +228,11 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
 
                 if (skip)
                 {
-                    actived.Add(false);
+                    accepted.Add(false);
                     continue;
                 }
 
-                actived.Add(true);
+                accepted.Add(true);
                 allLinePoints.Add(linePointsBuffer);
                 // Reuses lists handed back into the static pool; the pool is shared by all
                 // instances.
@@ -247,11 +247,11 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
             }
             else
             {
-                actived.Add(false);
+                accepted.Add(false);
             }
         }
 
-        return bigger;
+        return foundAnyPath;
     }
     /// <summary>
     /// Returns false when the trace gets stuck with no neighbour inside the region, so isolated
@@ -272,7 +272,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
             int counter = 0;
             while (!GetRight(x, y, ref data.dirX, ref data.dirY, regX, regY))
             {
-                if ((++counter) == 8)
+                if ((++counter) == neighbourLen)
                 {
                     return false;
                 }
@@ -305,7 +305,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
             int counter = 0;
             while (!GetRight(x, y, ref dirX, ref dirY))
             {
-                if ((++counter) == 8)
+                if ((++counter) == neighbourLen)
                 {
                     return;
                 }
@@ -359,7 +359,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
 
     private void SetField(int x, int y)
     {
-        arr[y * bitsWidth + x * bits] = true;
+        renderedPixels[y * bitsWidth + x * bits] = true;
     }
     private bool GetField(int x, int y)
     {
@@ -370,7 +370,7 @@ public class EdgeDetectorForMeshColliders : IColliderRasterizer {
             return false;
         }
 
-        return arr[y * bitsWidth + x * bits];
+        return renderedPixels[y * bitsWidth + x * bits];
     }
 
     private void SetReg(int x, int y)

@@ -36,7 +36,7 @@ public class FastLineRendererController : MonoBehaviour
 
 	private PenBehavior penBehavior;
 
-	private float rayRadius;
+	private float radiusSquared;
 
 	private Vector2 lastMousePos = FastLineRendererController.INIT_VECTOR_VALUE;
 
@@ -58,7 +58,7 @@ public class FastLineRendererController : MonoBehaviour
 	/// float.MaxValue on both axes marks "no position yet", since a real pointer position never
 	/// reaches it.
 	/// </summary>
-	public static Vector2 INIT_VECTOR_VALUE = Vector2.one * 3.40282347E+38f;
+	public static Vector2 INIT_VECTOR_VALUE = Vector2.one * float.MaxValue;
 
 	public Camera mainCamera
 	{
@@ -79,7 +79,7 @@ public class FastLineRendererController : MonoBehaviour
 		this.rigidbody2d.isKinematic = true;
 		this.mainCamera = mainCamera;
 		this.fastLineRenderer.Camera = mainCamera;
-		this.InitLineRendererProperies();
+		this.InitLineRendererProperties();
 		// A rasterized-mesh maker collects points during drawing; ConstructProperColliderMaker may
 		// swap it for another type on finish.
 		this.colliderMaker = base.gameObject.SafeComponent<RasterizedMeshColliderMaker>();
@@ -185,32 +185,32 @@ public class FastLineRendererController : MonoBehaviour
 	/// Reads all pen assets. An empty name keeps the renderer's current asset, and a missing asset
 	/// loads as null.
 	/// </summary>
-	private void InitLineRendererProperies()
+	private void InitLineRendererProperties()
 	{
 		this.radius = this.penBehavior.radius;
 		// Squared radius, so distance checks can skip a square root; radius 2.6 gives 6.76.
-		this.rayRadius = this.radius * this.radius;
+		this.radiusSquared = this.radius * this.radius;
 		if (this.penBehavior.materialName.Length > 0)
 		{
-			this.fastLineRenderer.Material = (Resources.Load("Pens/Materials/" + this.penBehavior.materialName, typeof(Material)) as Material);
+			this.fastLineRenderer.Material = (Resources.Load(MATERIAL_PATH + this.penBehavior.materialName, typeof(Material)) as Material);
 		}
 		if (this.penBehavior.spriteName.Length > 0)
 		{
-			this.fastLineRenderer.LineTexture = (Resources.Load("Pens/Textures/" + this.penBehavior.spriteName, typeof(Texture2D)) as Texture2D);
+			this.fastLineRenderer.LineTexture = (Resources.Load(TEXTURE_PATH + this.penBehavior.spriteName, typeof(Texture2D)) as Texture2D);
 		}
 		if (this.penBehavior.startSpriteName.Length > 0)
 		{
-			this.fastLineRenderer.LineTextureStartCap = (Resources.Load("Pens/Textures/" + this.penBehavior.startSpriteName, typeof(Texture2D)) as Texture2D);
+			this.fastLineRenderer.LineTextureStartCap = (Resources.Load(TEXTURE_PATH + this.penBehavior.startSpriteName, typeof(Texture2D)) as Texture2D);
 			this.ReadColliderConfig(this.penBehavior.startSpriteName, ref this.colliderStartConfig);
 		}
 		if (this.penBehavior.endSpriteName.Length > 0)
 		{
-			this.fastLineRenderer.LineTextureEndCap = (Resources.Load("Pens/Textures/" + this.penBehavior.endSpriteName, typeof(Texture2D)) as Texture2D);
+			this.fastLineRenderer.LineTextureEndCap = (Resources.Load(TEXTURE_PATH + this.penBehavior.endSpriteName, typeof(Texture2D)) as Texture2D);
 			this.ReadColliderConfig(this.penBehavior.endSpriteName, ref this.colliderEndConfig);
 		}
 		if (this.penBehavior.roundSpriteName.Length > 0)
 		{
-			this.fastLineRenderer.LineTextureRoundJoin = (Resources.Load("Pens/Textures/" + this.penBehavior.roundSpriteName, typeof(Texture2D)) as Texture2D);
+			this.fastLineRenderer.LineTextureRoundJoin = (Resources.Load(TEXTURE_PATH + this.penBehavior.roundSpriteName, typeof(Texture2D)) as Texture2D);
 		}
 		else
 		{
@@ -234,13 +234,13 @@ public class FastLineRendererController : MonoBehaviour
 	/// </summary>
 	private void ReadColliderConfig(string name, ref List<Vector2> config)
 	{
-		string fileName = "Pens/Config/" + name;
+		string fileName = CONFIG_PATH + name;
 		TextAsset textAsset = (Resources.Load(fileName, typeof(TextAsset)) as TextAsset);
 		if (textAsset)
 		{
 			foreach (int[] item in JsonFx.Json.JsonReader.Deserialize<Dictionary<string, object>>(textAsset.text)["points"] as int[][])
 			{
-				config.Add(new Vector2((float)item[0], (float)item[1]));
+				config.Add(new Vector2(item[0], item[1]));
 			}
 		}
 	}
