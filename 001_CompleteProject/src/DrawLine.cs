@@ -139,9 +139,9 @@ public class DrawLine : MonoBehaviour {
         rigidbody2d.isKinematic = true;
     }
 
-    protected virtual void AddPointToLine(Vector2 points)
+    protected virtual void AddPointToLine(Vector2 point)
     {
-        iLine.AddPointToLine(points);
+        iLine.AddPointToLine(point);
     }
 
     private void DrawHelperLine(Vector2 currentPoint)

@@ -20,9 +20,9 @@ public class DrawLineWithTexture : DrawLine, IDrawLine
 		this.iLine = base.transform.GetComponent<IDrawLine>();
 	}
 
-	public void AddPointToLine(Vector2 points)
+	public void AddPointToLine(Vector2 point)
 	{
-		this.line.AddPointToLineRenderer(points);
+		this.line.AddPointToLineRenderer(point);
 	}
 
 	public void FinishDrawLine()

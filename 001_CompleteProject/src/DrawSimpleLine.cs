@@ -18,9 +18,9 @@ public class DrawSimpleLine : DrawLine, IDrawLine
 		this.iLine = base.transform.GetComponent<IDrawLine>();
 	}
 
-	public void AddPointToLine(Vector2 points)
+	public void AddPointToLine(Vector2 point)
 	{
-		this.line.AddPointToLineRenderer(points);
+		this.line.AddPointToLineRenderer(point);
 	}
 
 	public void FinishDrawLine()

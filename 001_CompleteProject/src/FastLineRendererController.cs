@@ -91,7 +91,7 @@ public class FastLineRendererController : MonoBehaviour
 		this.fastLineRenderer.Reset();
 		this.fastLineRenderer.StartDrawLine(this.fastLineRendererProperties, initPoints, delegate(FastLineRendererProperties _fastLineRendererProperties)
 		{
-			this.fastLineRendererProperties.AddCreationTimeSeconds(0f);
+			this.fastLineRendererProperties.AddCreationTimeSeconds(animationTime);
 		}, true, false);
 		this.fastLineRenderer.colorsArray = this.penBehavior.colorsArray;
 		this.fastLineRenderer.distancePerColor = this.penBehavior.colorsArrayOffset;

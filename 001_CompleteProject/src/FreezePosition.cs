@@ -61,10 +61,10 @@ public class FreezePosition : MonoBehaviour
 
         if (line)
         {
-            Rigidbody2D wormRigidBody2D = line.GetComponent<Rigidbody2D>();
+            Rigidbody2D lineRigidbody = line.GetComponent<Rigidbody2D>();
             // Only lines heavier than the original mass are tracked; the list is sorted by mass so
             // the last entry is the heaviest.
-            if (wormRigidBody2D.mass > this.orgMass && !this.collisions.Contains(line))
+            if (lineRigidbody.mass > this.orgMass && !this.collisions.Contains(line))
             {
                 this.collisions.Add(line);
                 this.collisions.Sort(SortLines);

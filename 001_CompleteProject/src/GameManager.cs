@@ -138,7 +138,7 @@ public class GameManager : MonoBehaviour
             // Only dots with checkCollision can report that they met; the others just run.
             if (dots[i].checkCollision)
             {
-                dots[i].findDots += OnAllDotsFindHanadler;
+                dots[i].findDots += OnAllDotsFindHandler;
                 this.dotsHandler.Add(dots[i]);
             }
             dots[i].Run();
@@ -183,7 +183,7 @@ public class GameManager : MonoBehaviour
         {
             // Handlers are unhooked right away so a late meeting event after a loss cannot turn it
             // into a win.
-            dot.findDots -= OnAllDotsFindHanadler;
+            dot.findDots -= OnAllDotsFindHandler;
         }
         this.dotsHandler.Clear();
         // On a win the dots stop at once so they stay touching; on a loss they keep moving for 0.1
@@ -284,7 +284,7 @@ public class GameManager : MonoBehaviour
         replayButton.interactable = false;
     }
 
-    void OnAllDotsFindHanadler(DotController dot)
+    void OnAllDotsFindHandler(DotController dot)
     {
         EndGame(true);
     }
@@ -310,7 +310,7 @@ public class GameManager : MonoBehaviour
         }
 
         var particleObject = Resources.Load("Particles/WinParticles") as GameObject;
-        var particle = Instantiate(particleObject) as GameObject;
+        var particle = Instantiate(particleObject);
         particle.transform.position = v;
         winParticles = particle.GetComponent<ParticleSystem>();
         winParticles.GetComponent<ParticleSystem>().Emit(40);
@@ -373,14 +373,14 @@ public class GameManager : MonoBehaviour
         this.offlineModel.result = result;
 
         this.callSave = new CallSave(levelName, softValue, result);
-        this.callSave.successful += this.SendResultSuccesfulHandler;
+        this.callSave.successful += this.SendResultSuccessfulHandler;
         this.callSave.failed += this.SendResultFailedHandler;
         UnityHelpers.MonoSingleton<ApplicationManager>.instance.CommunicationManager.AddToQueue(this.callSave);
     }
 
-    private void SendResultSuccesfulHandler(string result)
+    private void SendResultSuccessfulHandler(string result)
     {
-        this.callSave.successful -= this.SendResultSuccesfulHandler;
+        this.callSave.successful -= this.SendResultSuccessfulHandler;
         this.callSave.failed -= this.SendResultFailedHandler;
         // Coins are only added when the server confirms a winning round; currentReward is already
         // 0 for finished levels.
@@ -396,7 +396,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     private void SendResultFailedHandler(string result)
     {
-        this.callSave.successful -= this.SendResultSuccesfulHandler;
+        this.callSave.successful -= this.SendResultSuccessfulHandler;
         this.callSave.failed -= this.SendResultFailedHandler;
         this.callSave = null;
         UnityHelpers.MonoSingleton<ApplicationManager>.instance.OfflineManager.AddLevel(this.offlineModel);
@@ -414,7 +414,7 @@ public class GameManager : MonoBehaviour
     {
         Clean();
         SendResult(_levelBuilder.levelName, 0, GameManager.RESULT_LOSE);
-        SceneChangeTask taskScene = this.gameObject.AddComponent<SceneChangeTask>() as SceneChangeTask;
+        SceneChangeTask taskScene = this.gameObject.AddComponent<SceneChangeTask>();
         taskScene.sceneName = "Game";
         _taskManager.AddTask(taskScene, 0, "Go to menu scene");
         _taskManager.StartTasks();
@@ -426,7 +426,7 @@ public class GameManager : MonoBehaviour
         SendResult(_levelBuilder.levelName, 0, GameManager.RESULT_LOSE);
         UnityHelpers.MonoSingleton<ApplicationManager>.instance.AdsManager.ShowInterstitial(AdsManager.AD_TYPE.LEVEL_SELECTOR, false);
 
-        SceneChangeTask taskScene = this.gameObject.AddComponent<SceneChangeTask>() as SceneChangeTask;
+        SceneChangeTask taskScene = this.gameObject.AddComponent<SceneChangeTask>();
         taskScene.sceneName = "Menu";
         _taskManager.AddTask(taskScene, 0, "Go to menu scene");
         _taskManager.StartTasks();
@@ -451,7 +451,7 @@ public class GameManager : MonoBehaviour
         {
             foreach (DotController dot in this.dotsHandler)
             {
-                dot.findDots -= OnAllDotsFindHanadler;
+                dot.findDots -= OnAllDotsFindHandler;
             }
             this.dotsHandler.Clear();
             // Setting this to null makes a second Clean skip the loop; OnDestroy runs Clean again

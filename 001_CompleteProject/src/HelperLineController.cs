@@ -39,7 +39,7 @@ public class HelperLineController : MonoBehaviour
 		this.helperLineRenderer.Reset();
 		this.helperLineRenderer.StartDrawLine(this.helperLineRendererProperties, this.helperPoints, delegate(FastLineRendererProperties _helperLineRendererProperties)
 		{
-			this.helperLineRendererProperties.AddCreationTimeSeconds(0f);
+			this.helperLineRendererProperties.AddCreationTimeSeconds(animationTime);
 		}, true, false);
 		this.helperLineRenderer.Apply(false);
 	}

@@ -96,22 +96,22 @@ public abstract class IColliderMaker : MonoBehaviour
         {
             // Points with two or more neighbours closer than the radius plus 0.1 are dropped; the
             // ends are always kept.
-            float o_r = overlapRadius + 0.1f;
-            float o_r2 = o_r * o_r;
+            float overlapDistance = overlapRadius + 0.1f;
+            float sqrOverlapDistance = overlapDistance * overlapDistance;
 
-            List<int> indexes = new List<int>(count);
+            List<int> neighbourCounts = new List<int>(count);
             for (int i = 0; i < count; i++)
             {
-                indexes.Add(0);
+                neighbourCounts.Add(0);
                 for (int j = 0; j < count; j++)
                 {
                     if (i != j)
                     {
                         Vector3 delta = linePoints[i] - linePoints[j];
                         float sqrLen = delta.sqrMagnitude;
-                        if (sqrLen < o_r2)
+                        if (sqrLen < sqrOverlapDistance)
                         {
-                            indexes[i]++;
+                            neighbourCounts[i]++;
                         }
                     }
                 }
@@ -121,7 +121,7 @@ public abstract class IColliderMaker : MonoBehaviour
             int max = count - 1;
             for (int i = 1; i < max; i++)
             {
-                if (indexes[i] < 2)
+                if (neighbourCounts[i] < 2)
                 {
                     _linePoints.Add(linePoints[i]);
                 }
@@ -176,14 +176,13 @@ public abstract class IColliderMaker : MonoBehaviour
         if (count > 3)
         {
             float sum = 0;
-            float prevAngle = ((Vector3)(linePoints[1] - linePoints[0])).Angle2();
+            float prevAngle = (linePoints[1] - linePoints[0]).Angle2();
             _linePoints.Add(linePoints[0]);
             for (int i = 2; i < count; i++)
             {
-                int i_1 = i - 1;
-                Vector3 p0 = linePoints[i_1];
+                Vector3 p0 = linePoints[i - 1];
                 Vector3 p1 = linePoints[i];
-                float angle = ((Vector3)(p1 - p0)).Angle2();
+                float angle = (p1 - p0).Angle2();
                 float delta = angle - prevAngle;
                 if (Mathf.Abs(delta) <= angleThreshold)
                 {

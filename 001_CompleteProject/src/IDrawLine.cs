@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public interface IDrawLine
 {
-	void AddPointToLine(Vector2 points);
+	void AddPointToLine(Vector2 point);
 
 	void FinishDrawLine();
 

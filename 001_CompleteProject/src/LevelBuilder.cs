@@ -103,7 +103,7 @@ public class LevelBuilder : MonoBehaviour
         for (int i = 0; i < obstacleCount; i++)
         {
             ObstacleDefinition obsDef = _levelDefinition.obstacles[i];
-            string path = this.GetObstaclPath(obsDef);
+            string path = this.GetObstaclePath(obsDef);
             GameObject current = Instantiate(Resources.Load(path, typeof(GameObject)), Vector3.zero, Quaternion.identity) as GameObject;
             RectTransform rectTrans = current.GetComponent<RectTransform>();
             Vector2 size = new Vector2(obsDef.width, obsDef.height);
@@ -131,13 +131,13 @@ public class LevelBuilder : MonoBehaviour
             }
         }
 
-        RectTransform downTrans = firstDot.GetComponent<RectTransform>();
+        RectTransform firstDotTrans = firstDot.GetComponent<RectTransform>();
         // dotsPosition needs at least two entries: index 0 goes to firstDot and index 1 to
         // secondDot.
-        downTrans.anchoredPosition = new Vector2(levelDefinition.dotsPosition[0].x, levelDefinition.dotsPosition[0].y);
+        firstDotTrans.anchoredPosition = new Vector2(levelDefinition.dotsPosition[0].x, levelDefinition.dotsPosition[0].y);
 
-        RectTransform upTrans = secondDot.GetComponent<RectTransform>();
-        upTrans.anchoredPosition = new Vector2(levelDefinition.dotsPosition[1].x, levelDefinition.dotsPosition[1].y);
+        RectTransform secondDotTrans = secondDot.GetComponent<RectTransform>();
+        secondDotTrans.anchoredPosition = new Vector2(levelDefinition.dotsPosition[1].x, levelDefinition.dotsPosition[1].y);
     }
 
     void AttachProperSizeForColliders(GameObject currentObject, Vector2 size)
@@ -195,7 +195,7 @@ public class LevelBuilder : MonoBehaviour
         }
     }
 
-    private string GetObstaclPath(ObstacleDefinition obstacleDef)
+    private string GetObstaclePath(ObstacleDefinition obstacleDef)
     {
         switch (obstacleDef.obstacleType)
         {

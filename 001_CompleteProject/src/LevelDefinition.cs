@@ -30,8 +30,8 @@ public class LevelDefinition
     /// <summary>
     /// Duplicates are not checked, so the same definition can be added twice.
     /// </summary>
-    public void AddObstacle(ObstacleDefinition obstacl)
+    public void AddObstacle(ObstacleDefinition obstacle)
     {
-        obstacles.Add(obstacl);
+        obstacles.Add(obstacle);
     }
 }

@@ -102,10 +102,10 @@ public class LevelEditorManager : MonoBehaviour
 			jsonPath.AddField (LevelJsonConst.HINT_PATH_ELEMENT, new JSONObject (JSONObject.Type.ARRAY));
 			JSONObject jsonHintElementArray = jsonPath.GetField (LevelJsonConst.HINT_PATH_ELEMENT);
 			//custom hint builder
-			for (var tpiter = 0; tpiter < tutorialManger.paths [i].path.Length; tpiter++) {
+			for (var pointIndex = 0; pointIndex < tutorialManger.paths [i].path.Length; pointIndex++) {
 				JSONObject vec = new JSONObject ();
-				vec.AddField (LevelJsonConst.HINT_VECTOR_X, tutorialManger.paths [i].path [tpiter].x);
-				vec.AddField (LevelJsonConst.HINT_VECTOR_Y, tutorialManger.paths [i].path [tpiter].y);
+				vec.AddField (LevelJsonConst.HINT_VECTOR_X, tutorialManger.paths [i].path [pointIndex].x);
+				vec.AddField (LevelJsonConst.HINT_VECTOR_Y, tutorialManger.paths [i].path [pointIndex].y);
 				jsonHintElementArray.Add (vec);
 			}
 
@@ -170,10 +170,10 @@ public class LevelEditorManager : MonoBehaviour
 		tmpLevelDef.wallType = (WallController.WALL_TYPE)_wallType;
 
 		int i = 0;
-		JSONObject obj = jsonData.GetField (LevelJsonConst.LEVEL_CONTENT);
-		for (i = 0; i < obj.Count; i++) {
+		JSONObject contentData = jsonData.GetField (LevelJsonConst.LEVEL_CONTENT);
+		for (i = 0; i < contentData.Count; i++) {
 			ObstacleDefinition definition = new ObstacleDefinition ();
-			JSONObject item = obj [i];
+			JSONObject item = contentData [i];
 
 			item.GetField (ref definition.obstacleName, LevelJsonConst.OBSTACLE_NAME);
 			int obstacleType;
@@ -259,13 +259,13 @@ public class LevelEditorManager : MonoBehaviour
 	/// </summary>
 	public void CleanLevel ()
 	{
-		List<GameObject> childs = new List<GameObject> ();
+		List<GameObject> children = new List<GameObject> ();
 		foreach (Transform child in container) {
-			childs.Add (child.gameObject);
+			children.Add (child.gameObject);
 		}
 		// DestroyImmediate empties the container in the same frame, before BuildLevel adds new
 		// children.
-		childs.ForEach (child => DestroyImmediate (child));
+		children.ForEach (child => DestroyImmediate (child));
 		levelName = string.Empty;
 		tutorialManger.paths = new HintHelperModel[0];
 	}

@@ -70,10 +70,10 @@ public class LevelEditorTutorialManager : MonoBehaviour
 			currentIndex = 0;
 		}
 		Vector3[] path = paths [currentIndex].path;
-		Transform obj = tutorialPen.gameObject.transform;
+		Transform penTransform = tutorialPen.gameObject.transform;
 		tutorialPen.GetComponent<RectTransform> ().position = path [0];
 		PathType pathType = paths [currentIndex].bezier ? PathType.CatmullRom : PathType.Linear;
-		obj.DOPath (path, 2.0f, pathType, PathMode.Full3D, 10).OnComplete(AnimatePen);
+		penTransform.DOPath (path, 2.0f, pathType, PathMode.Full3D, 10).OnComplete(AnimatePen);
 		currentIndex++;
 	}
 }

@@ -26,16 +26,16 @@ public class LevelSelectorCanvas : MonoBehaviour,IMainManuCanvas {
 	public Transform contentPanel;
 	public GameObject slot;
 	public UnityEngine.UI.Extensions.HorizontalScrollSnap horizontalScrollSnap;
-	private bool listIsPopulate = false;
+	private bool listIsPopulated = false;
 	private DataBank _dataBank;
 	private List<LevelObject> currentLevels;
 
 	public void OnPlayButtonTouchHandler ()
 	{
 		Hide ();
-		SceneChangeTask sct = gameObject.AddComponent<SceneChangeTask> ();
-		sct.sceneName = "Game";
-		_taskManager.AddTask (sct, 0, "Go to game scene");
+		SceneChangeTask sceneChangeTask = gameObject.AddComponent<SceneChangeTask> ();
+		sceneChangeTask.sceneName = "Game";
+		_taskManager.AddTask (sceneChangeTask, 0, "Go to game scene");
 		_taskManager.StartTasks ();
 
 	}
@@ -52,7 +52,7 @@ public class LevelSelectorCanvas : MonoBehaviour,IMainManuCanvas {
 	public void Show (MainMenuController mainMenuController)
 	{
 		header.text = I2.Loc.ScriptLocalization.Get ("WORLD_SELECTOR_NAME_" + MainMenuController.currentWorldIndex);
-		if (!listIsPopulate) {
+		if (!listIsPopulated) {
 			_dataBank = ApplicationManager.instance.DataBank;
 			_taskManager = ApplicationManager.instance.GetTaskManager;
 			this.mainMenuController = mainMenuController;
@@ -95,11 +95,11 @@ public class LevelSelectorCanvas : MonoBehaviour,IMainManuCanvas {
 	private void PrepareSlotContainer (int count)
 	{
 		for (int i = 0; i < count; i++) {
-			GameObject _newObject = Instantiate (slot, Vector3.zero, Quaternion.identity) as GameObject;
-			_newObject.transform.SetParent (contentPanel, false);
-			levelContainer.Add (_newObject);
-			levels.AddRange (_newObject.transform.GetComponentsInChildren <LevelSlotController> ());
-			_newObject.SetActive (true);
+			GameObject page = Instantiate (slot, Vector3.zero, Quaternion.identity);
+			page.transform.SetParent (contentPanel, false);
+			levelContainer.Add (page);
+			levels.AddRange (page.transform.GetComponentsInChildren <LevelSlotController> ());
+			page.SetActive (true);
 		}
 	}
 
@@ -124,7 +124,7 @@ public class LevelSelectorCanvas : MonoBehaviour,IMainManuCanvas {
 				levels [i].gameObject.SetActive (false);
 			}
 		}
-		listIsPopulate = true;
+		listIsPopulated = true;
 		// Maps the slot index to its page: slot 7 / 6 gives page 1.
 		lastPageCount = Mathf.Max (0, (int)Mathf.Floor (currentSlotIndex / SLOT_PER_PAGE));
 		StartCoroutine (initSnap (lastPageCount));

@@ -8,7 +8,7 @@ using UnityEngine;
 public class WorldSelectorCanvas : MonoBehaviour,IMainManuCanvas {
     private MainMenuController mainMenuController;
 	public UnityEngine.UI.Extensions.HorizontalScrollSnap horizontalScrollSnap;
-	private bool listIsPopulate = false;
+	private bool listIsPopulated = false;
 	public Transform contentPanel;
 	public GameObject slot;
 
@@ -42,7 +42,7 @@ public class WorldSelectorCanvas : MonoBehaviour,IMainManuCanvas {
 	{
         this.mainMenuController = mainMenuController;
 		// The slots are initialized only once. Later shows only re-run the snap setup.
-		if (!listIsPopulate) {
+		if (!listIsPopulated) {
 			PopulateList ();
 		} else {
 			StartCoroutine (initSnap ());
@@ -55,7 +55,7 @@ public class WorldSelectorCanvas : MonoBehaviour,IMainManuCanvas {
 			worldSelectorSlot.Init(mainMenuController,fakeWorldName[i].worldName,fakeWorldName[i].isActive, fakeWorldName[i].worldIndex);
 		}
 
-		listIsPopulate = true;
+		listIsPopulated = true;
 		StartCoroutine (initSnap ());
 	}
 
