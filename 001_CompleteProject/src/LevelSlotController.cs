@@ -56,13 +56,13 @@ public class LevelSlotController : MonoBehaviour
 		}
 		try
 		{
-			Texture2D texture2D = UnityHelpers.MonoSingleton<ApplicationManager>.instance.GetScreenshotsManager.LoadPNG(levelObject.levelDefinition.id);
+			Texture2D screenshot = UnityHelpers.MonoSingleton<ApplicationManager>.instance.GetScreenshotsManager.LoadPNG(levelObject.levelDefinition.id);
 			// Saved screenshots appear only for finished levels; otherwise the bundled
 			// "Level_<id>" thumbnail is used if a bundle is loaded.
-			if (texture2D != null && levelObject.finished)
+			if (screenshot != null && levelObject.finished)
 			{
-				this.LevelThumbal.texture = texture2D;
-				this.LevelThumbal.name = "tx:" + texture2D.name;
+				this.LevelThumbal.texture = screenshot;
+				this.LevelThumbal.name = "tx:" + screenshot.name;
 			}
 			else if (UnityHelpers.MonoSingleton<ApplicationManager>.instance.AssetBundleManager.AssetBundle != null)
 			{
@@ -91,11 +91,11 @@ public class LevelSlotController : MonoBehaviour
 		{
 			this.unlockView.SetActive(false);
 		}
-		Texture2D texture2D = UnityHelpers.MonoSingleton<ApplicationManager>.instance.GetScreenshotsManager.LoadPNG(levelId);
-		if (texture2D != null)
+		Texture2D screenshot = UnityHelpers.MonoSingleton<ApplicationManager>.instance.GetScreenshotsManager.LoadPNG(levelId);
+		if (screenshot != null)
 		{
-			this.LevelThumbal.texture = texture2D;
-			this.LevelThumbal.name = "tx:" + texture2D.name;
+			this.LevelThumbal.texture = screenshot;
+			this.LevelThumbal.name = "tx:" + screenshot.name;
 		}
 		else if (UnityHelpers.MonoSingleton<ApplicationManager>.instance.AssetBundleManager.AssetBundle != null)
 		{

@@ -25,9 +25,9 @@ public class LoseGamePopup:InGamePopup {
             this.OnHintButtonTouchHandler();
         });
 
-        TutorialManager mt = TutorialManager.current;
-        if (mt) {
-            hintButton.gameObject.SetActive(!mt.IsTutorial() && mt.HasHint());
+        TutorialManager tutorialManager = TutorialManager.current;
+        if (tutorialManager) {
+            hintButton.gameObject.SetActive(!tutorialManager.IsTutorial() && tutorialManager.HasHint());
         }
     }
 

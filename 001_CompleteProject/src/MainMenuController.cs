@@ -66,10 +66,10 @@ public class MainMenuController : MonoBehaviour {
 		shareButton.onClick.AddListener(() => {OnShareButtonTapHandler();});
 		
 		// Undone in Clean, which runs on a change to the "Game" scene and again in OnDestroy.
-		EvtBase<EvtDelegate<string> >.Register("changeSceneTask", OnChengeScene);
+		EvtBase<EvtDelegate<string> >.Register("changeSceneTask", OnChangeScene);
 	}
 	
-	private void OnChengeScene(string sceneName){
+	private void OnChangeScene(string sceneName){
 		if(sceneName == "Game")
 			Clean();
 	}
@@ -100,7 +100,7 @@ public class MainMenuController : MonoBehaviour {
 			if(PurchaseManager.m_StoreController == null)
 			{
 				MonoSingleton<ApplicationManager>.instance.waitCanvas.SetActive(true);
-				_purchaseManager.onInitialized += onPurchasesInitilizedHandler;
+				_purchaseManager.onInitialized += onPurchasesInitializedHandler;
 				_purchaseManager.InitializePurchasing();
 			}
 			else
@@ -117,10 +117,10 @@ public class MainMenuController : MonoBehaviour {
 			
 	}
 	
-	private void onPurchasesInitilizedHandler(bool success)
+	private void onPurchasesInitializedHandler(bool success)
 	{
 		// Unsubscribe first, so a later initialization does not open the popup again.
-		_purchaseManager.onInitialized -= onPurchasesInitilizedHandler;
+		_purchaseManager.onInitialized -= onPurchasesInitializedHandler;
 		
 		if(success)
 		{
@@ -142,10 +142,10 @@ public class MainMenuController : MonoBehaviour {
 	/// NONE shows the play-button screen and records PLAY_BUTTON. PLAY_BUTTON itself takes the
 	/// default branch.
 	/// </summary>
-	public void ShowCorrectCanvas(LastScreen currentScrenn)
+	public void ShowCorrectCanvas(LastScreen currentScreen)
 	{
 		
-		switch(currentScrenn)
+		switch(currentScreen)
 		{
 		case LastScreen.NONE:
 			screenWithPlayButtonCanvas.SetActive(true);
@@ -225,7 +225,7 @@ public class MainMenuController : MonoBehaviour {
 		penSelectorButton.onClick.RemoveAllListeners();
 		shareButton.onClick.RemoveAllListeners();
 
-		EvtBase<EvtDelegate<string> >.Unregister("changeSceneTask", OnChengeScene);
+		EvtBase<EvtDelegate<string> >.Unregister("changeSceneTask", OnChangeScene);
 	}
 	
 	void OnDestroy()

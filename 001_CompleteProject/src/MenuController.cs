@@ -29,8 +29,8 @@ public class MenuController : MonoBehaviour {
 		twitterButton.onClick.AddListener(() => {ShareTwitter();});
 		fbButton.onClick.AddListener(() => {ShareFacebook();});
 		List<FinishLevel> fl = new List<FinishLevel>();
-		fl.Add(new FinishLevel("level_2", (int)1469797151));
-		fl.Add(new FinishLevel("level_3", (int)1469797152));
+		fl.Add(new FinishLevel("level_2", 1469797151));
+		fl.Add(new FinishLevel("level_3", 1469797152));
 	}
 
 	public void GoToGameScene () {

@@ -22,7 +22,7 @@ public class NotEnoughPopup : InGamePopup
 	private DG.Tweening.Tweener _hideHudTween;
 	private int spawnCounter;
 	private Vector3 storedSmallHudPosition;
-	private Vector3 storedCoinEndTransform;
+	private Vector3 storedCoinEndPosition;
 
 	public NotEnoughPopup()
 	{
@@ -37,7 +37,7 @@ public class NotEnoughPopup : InGamePopup
 		// Stored here so ShowSmallHud can slide the HUD back to its starting spot after
 		// HideSmallHud has moved it.
 		storedSmallHudPosition = smallHud.transform.localPosition;
-		storedCoinEndTransform = coinEndTransform.position;
+		storedCoinEndPosition = coinEndTransform.position;
 
 		coinsValueCounter.setCounterValue(_dataBank.getActualCurrency());
 
@@ -118,13 +118,13 @@ public class NotEnoughPopup : InGamePopup
 
 		if(coinPrefab)
 		{
-			GameObject coin = (GameObject)Instantiate(coinPrefab);
+			GameObject coin = Instantiate(coinPrefab);
 			coin.transform.parent = this.transform;
 			coin.transform.position = coinStartTransform.position;
 
 			coin.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.4f);
 			// Flies to the counter's world position stored in Init.
-			coin.transform.DOMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(() =>
+			coin.transform.DOMove(storedCoinEndPosition, 0.4f).SetEase(Ease.Linear).OnComplete(() =>
 			{
 				Garravel.MonoSingleton<SoundManager>.instance.PlaySound(SoundType.ui_coin_counter);
 				Destroy(coin);

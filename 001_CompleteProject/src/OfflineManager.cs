@@ -34,7 +34,7 @@ public class OfflineManager : MonoBehaviour {
 	private List<string> receiptIds = new List<string>();
 	private List<string> transactionTypeIds = new List<string>();
 	
-	private Stats offilneStats;
+	private Stats offlineStats;
 	private OfflineModel offlineModel;
 	private CallOffline callOffline;
 	/// <summary>
@@ -48,7 +48,7 @@ public class OfflineManager : MonoBehaviour {
 		
 	}
 	
-	public void AddLevel(OfflineModel currentObject)
+	public void AddLevel(OfflineModel gameResult)
 	{
 		if (offlineModel == null)
 		{
@@ -58,11 +58,11 @@ public class OfflineManager : MonoBehaviour {
 		// Games and currency count on every call. Wins and finished levels count only when result
 		// is 1.
 		offlineModel.games++;
-		offlineModel.currency += currentObject.currency;
-		if (currentObject.result == 1)
+		offlineModel.currency += gameResult.currency;
+		if (gameResult.result == GameManager.RESULT_WON)
 		{
 			offlineModel.win++;
-			AddElementToLevelList(currentObject.levelName, (int)CommunicationManager.Timestamp());	
+			AddElementToLevelList(gameResult.levelName, (int)CommunicationManager.Timestamp());	
 		}
 	}
 	
@@ -136,7 +136,7 @@ public class OfflineManager : MonoBehaviour {
 			sentModel = new OfflineModel { games = offlineModel.games, win = offlineModel.win, currency = offlineModel.currency };
 			sentLevels = new List<FinishLevel>(levels);
 			callOffline = new CallOffline(offlineModel.games, offlineModel.win, offlineModel.currency, levels);
-			callOffline.successful += CallOfflineSuccesfulHandler;
+			callOffline.successful += CallOfflineSuccessfulHandler;
 			callOffline.failed += CallOfflineFailedHandler;
 			MonoSingleton<ApplicationManager>.instance.CommunicationManager.AddToQueue(callOffline);
 		}
@@ -174,10 +174,10 @@ public class OfflineManager : MonoBehaviour {
 		}
 	}
 	
-	private void CallOfflineSuccesfulHandler(string result)
+	private void CallOfflineSuccessfulHandler(string result)
 	{
 		// Unsubscribed in both handlers, so this CallOffline reports at most once.
-		callOffline.successful -= CallOfflineSuccesfulHandler;
+		callOffline.successful -= CallOfflineSuccessfulHandler;
 		callOffline.failed -= CallOfflineFailedHandler;
 		callOffline = null;
 		
@@ -212,7 +212,7 @@ public class OfflineManager : MonoBehaviour {
 	
 	private void CallOfflineFailedHandler(string result)
 	{
-		callOffline.successful -= CallOfflineSuccesfulHandler;
+		callOffline.successful -= CallOfflineSuccessfulHandler;
 		callOffline.failed -= CallOfflineFailedHandler;
 	}
 	
@@ -239,13 +239,13 @@ public class OfflineManager : MonoBehaviour {
 		// Each part has its own try, so a bad progress record does not stop the transactions from
 		// loading.
 		try{
-			string str = ObscuredPrefs.GetString(OFFLINE_DATA_PREFS, string.Empty);
+			string savedData = ObscuredPrefs.GetString(OFFLINE_DATA_PREFS, string.Empty);
 			
-			if(str.Length > 0)
+			if(savedData.Length > 0)
 			{
 				offlineModel = new OfflineModel();
 				
-				JSONNode jsonData = JSON.Parse(str);
+				JSONNode jsonData = JSON.Parse(savedData);
 				
 				offlineModel.games = jsonData[GAMES].AsInt;
 				offlineModel.win = jsonData[WINS].AsInt;
@@ -255,7 +255,7 @@ public class OfflineManager : MonoBehaviour {
 				DataBank.userModel.CurrentStats.game = offlineModel.games;
 				DataBank.userModel.CurrentStats.win = offlineModel.win;
 				
-				JSONObject levelsObject = new JSONObject(str).GetField(LEVELS);
+				JSONObject levelsObject = new JSONObject(savedData).GetField(LEVELS);
 				if (levelsObject != null)
 				{
 					foreach (string key in levelsObject.keys)
@@ -274,8 +274,8 @@ public class OfflineManager : MonoBehaviour {
 		}
 		try{
 			string transactionIdsStr = ObscuredPrefs.GetString(ResourceParser.PREFS_TRANSACTION_IDS, string.Empty);
-			string[] tIids = transactionIdsStr.Split(new char[] {';'});
-			foreach(string str in tIids)
+			string[] storedTransactionIds = transactionIdsStr.Split(new char[] {';'});
+			foreach(string str in storedTransactionIds)
 			{
 				// Empty pieces are skipped, because splitting an empty string yields one empty
 				// entry.
@@ -286,8 +286,8 @@ public class OfflineManager : MonoBehaviour {
 				}
 			}
 			string receiptIdsStr = Encoding.UTF8.GetString(ObscuredPrefs.GetByteArray(ResourceParser.PREFS_RECEIPT_IDS));
-			string[] ridsIds = receiptIdsStr.Split(new char[] {';'});
-			foreach(string str in ridsIds)
+			string[] storedReceiptIds = receiptIdsStr.Split(new char[] {';'});
+			foreach(string str in storedReceiptIds)
 			{
 				if(!receiptIds.Contains(str) && str != string.Empty)
 				{
@@ -296,8 +296,8 @@ public class OfflineManager : MonoBehaviour {
 				}
 			}
 			string typeIdStr = ObscuredPrefs.GetString(ResourceParser.PREFS_TRANSACTION_TYPE_IDS, string.Empty);
-			string[] typeIds = typeIdStr.Split(new char[] {';'});
-			foreach(string str in typeIds)
+			string[] storedTypeIds = typeIdStr.Split(new char[] {';'});
+			foreach(string str in storedTypeIds)
 			{
 				if(!transactionTypeIds.Contains(str) && str != string.Empty)
 				{

@@ -29,7 +29,7 @@ public class OutsideBorderElement : MonoBehaviour {
             Vector2 size = res * 768 / height;
 
             // Keep the unscaled size, because Scale changes size in place.
-            Vector2 s = size;
+            Vector2 unscaledSize = size;
 
             size.Scale(posAnchor);
 
@@ -37,20 +37,20 @@ public class OutsideBorderElement : MonoBehaviour {
             // With posAnchor (1,0) on 1920x1080 the box centre sits at (1369.3, 0), just past the
             // right edge.
             col.offset = size + posAnchor * offset;
-            col.size = s;
+            col.size = unscaledSize;
             col.isTrigger = true;
         }
     }
 
     void OnTriggerEnter2D(Collider2D coll) {
         switch (coll.gameObject.tag) {
-            case "dot":
+            case DotController.TAG_DOT:
                 if (collision != null) {
                     //捕获了点
                     collision(coll.GetComponent<DotController>());
                 }
                 break;
-            case "line":
+            case FastLineRendererController.TAG_LINE:
                 var lineCon = coll.GetComponent<FastLineRendererController>();
                 if (lineCon == null) {
                     // The tagged collider may be on a child, so fall back to its parent.
@@ -61,7 +61,7 @@ public class OutsideBorderElement : MonoBehaviour {
                 if (lineCon) {
                     var lineGo = lineCon.gameObject;
 
-                    if (lineGo.tag == "line") {
+                    if (lineGo.tag == FastLineRendererController.TAG_LINE) {
                         Camera cam = Camera.main;
                         Rigidbody2D rigid = lineGo.GetComponent<Rigidbody2D>();
                         if (cam != null && rigid) {
@@ -71,7 +71,7 @@ public class OutsideBorderElement : MonoBehaviour {
                 }
 
                 break;
-            case "lineDot":
+            case FastLineRendererController.TAG_LINE_DOT:
                 Destroy(coll.gameObject);
                 break;
         }
@@ -93,11 +93,11 @@ public class OutsideBorderElement : MonoBehaviour {
     }
 
     static bool CheckIsOutside(Camera cam, Rigidbody2D rigid) {
-        var bSp = (Vector2)cam.WorldToScreenPoint(rigid.worldCenterOfMass);
-        var s = new Vector2(Screen.width, Screen.height);
+        var screenPoint = (Vector2)cam.WorldToScreenPoint(rigid.worldCenterOfMass);
+        var screenSize = new Vector2(Screen.width, Screen.height);
         // Outside means a full screen beyond an edge; on a 1920-wide screen, x <= -1920 or x >=
         // 3840.
-        if (bSp.x <= -s.x || bSp.x >= 2 * s.x || bSp.y <= -s.y || bSp.y >= 2 * s.y) {
+        if (screenPoint.x <= -screenSize.x || screenPoint.x >= 2 * screenSize.x || screenPoint.y <= -screenSize.y || screenPoint.y >= 2 * screenSize.y) {
             return true;
         }
 

@@ -34,12 +34,12 @@ public class PenBehavior  {
     {
         // "color" is "r,g,b" with each part from 0 to 255, scaled to 0..1 with alpha 1; for
         // example "255,128,0" gives (1, 0.502, 0, 1). Fewer than three parts throws.
-        string colorsArrayString = string.Empty;
-        initialObject.GetField(ref colorsArrayString, "color", null);
-        if(!string.IsNullOrEmpty(colorsArrayString))
+        string lineColorString = string.Empty;
+        initialObject.GetField(ref lineColorString, "color", null);
+        if(!string.IsNullOrEmpty(lineColorString))
         {
-            string[] lineColorParse = colorsArrayString.Split(new char[]{','}); 
-            lineColor = new Color(float.Parse(lineColorParse[0])/255f, float.Parse(lineColorParse[1])/255f, float.Parse(lineColorParse[2])/255f, 1f);
+            string[] lineColorParts = lineColorString.Split(new char[]{','}); 
+            lineColor = new Color(float.Parse(lineColorParts[0])/255f, float.Parse(lineColorParts[1])/255f, float.Parse(lineColorParts[2])/255f, 1f);
         }
         
         JSONObject colorsJson = initialObject.GetField("colorsArray");
@@ -50,12 +50,11 @@ public class PenBehavior  {
             colorsArray = new Color32[colorsJson.Count];
             for(int i = 0; i< colorsJson.Count; i++)
             {
-                string[] colorString = colorsJson[i].str.Split(new char[]{','});
-                Color32 color32 = new Color32(DataUtils.SafeToByte(colorString[0]), 
-                                              DataUtils.SafeToByte(colorString[1]), 
-                                              DataUtils.SafeToByte(colorString[2]), 
-                                              DataUtils.SafeToByte(colorString[3]));
-                colorsArray[i] = color32;
+                string[] colorParts = colorsJson[i].str.Split(new char[]{','});
+                colorsArray[i] = new Color32(DataUtils.SafeToByte(colorParts[0]), 
+                                             DataUtils.SafeToByte(colorParts[1]), 
+                                             DataUtils.SafeToByte(colorParts[2]), 
+                                             DataUtils.SafeToByte(colorParts[3]));
             }
             
         }

@@ -57,7 +57,7 @@ public class PenSelectorPopup : InGamePopup
 	
 		for(int i = 0; i < pensList.Count; i++)
 		{
-			GameObject tempSlot = (GameObject)Instantiate(slot, Vector3.zero, Quaternion.identity);
+			GameObject tempSlot = Instantiate(slot, Vector3.zero, Quaternion.identity);
 			tempSlot.transform.SetParent(contentPanel, false);
 			RectTransform rt = tempSlot.GetComponent<RectTransform>();
 			// Slots are laid out side by side, one slot width apart, so index i sits at i * width.
@@ -78,7 +78,7 @@ public class PenSelectorPopup : InGamePopup
 		_currentSlot = penSlotsList[currentSlotIndex];
 		horizontalList.StartingIndex = currentSlotIndex;
 		horizontalList.Init();
-		horizontalList.selected += UpdateSlectedItem;
+		horizontalList.selected += UpdateSelectedItem;
 
 		// Opens on the equipped pen, so it shows the current-pen label rather than that slot's
 		// stored status.
@@ -136,7 +136,7 @@ public class PenSelectorPopup : InGamePopup
 		return  o1.purchaseBehavior.levelUnlock.CompareTo(o2.purchaseBehavior.levelUnlock);
 	}
 
-	void UpdateSlectedItem()
+	void UpdateSelectedItem()
 	{
 		// MinElementsNum is used as the index of the snapped slot.
 		_currentSlot = penSlotsList[horizontalList.MinElementsNum];
@@ -245,7 +245,7 @@ public class PenSelectorPopup : InGamePopup
 		ApplicationManager.instance.CommunicationManager.AddToQueue(new CallEquip(_currentSlot.penDescription.typeId));
 		DataBank.userModel.ActivePen = _currentSlot.penDescription.typeId;
 		UpdateAllPensStatus();
-		UpdateSlectedItem();
+		UpdateSelectedItem();
 		UpdateSoft();
 	}
 

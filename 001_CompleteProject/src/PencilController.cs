@@ -10,8 +10,8 @@ public class PencilController: MonoBehaviour
     private RectTransform _rectTransform;
     private DrawLineManager _drawLineManager;
     private bool _active;
-    Transform imagetr;
-    Quaternion orgRot;
+    Transform imageTransform;
+    Quaternion originalRotation;
     Garravel.ActionHolder pencilAction;
     
     /// <summary>
@@ -23,8 +23,8 @@ public class PencilController: MonoBehaviour
         _rectTransform = pencil.GetComponent<RectTransform>();
         // The sprite is null when no sprite exists under Pens for the active pen's name.
         _image.sprite =Resources.Load("Pens/"+DataBank.userModel.ActivePenModel.genericView,typeof(Sprite)) as Sprite;
-        imagetr = _image.transform;
-        orgRot = imagetr.localRotation;
+        imageTransform = _image.transform;
+        originalRotation = imageTransform.localRotation;
     }
 
     public void Show()
@@ -54,7 +54,7 @@ public class PencilController: MonoBehaviour
     {
         _image.color = Color.white;
         // Reset the angle the warning shake may have left mid-swing.
-        imagetr.localRotation = orgRot;
+        imageTransform.localRotation = originalRotation;
         StartIdleAction();
     }
 
@@ -71,7 +71,7 @@ public class PencilController: MonoBehaviour
         pencilAction.StartAction(Garravel.RepeatForever.Get(Garravel.Sequence.Get(
             Garravel.RotateQuaternionSpherically.Get(Quaternion.Euler(Vector3.forward * 2), .1f),
             Garravel.RotateQuaternionSpherically.Get(Quaternion.Euler(Vector3.back * 2), .1f)
-        )), imagetr.gameObject);
+        )), imageTransform.gameObject);
     }
 
 
@@ -81,7 +81,7 @@ public class PencilController: MonoBehaviour
         pencilAction.StartAction(Garravel.RepeatForever.Get(Garravel.Sequence.Get(
             Garravel.RotateQuaternionSpherically.Get(Quaternion.Euler(new Vector3(0, 0, -30)), .3f),
             Garravel.RotateQuaternionSpherically.Get(Quaternion.Euler(new Vector3(0, 0, -38)), .3f)
-        )), imagetr.gameObject);
+        )), imageTransform.gameObject);
 
     }
 

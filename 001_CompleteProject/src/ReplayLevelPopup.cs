@@ -33,7 +33,7 @@ public class ReplayLevelPopup : InGamePopup
 	public GameObject smallHud;
 	private Vector3 storedSmallHudPosition;
 	private Vector3 storedCoinStartTransform;
-	private Vector3 storedCoinEndTransform;
+	private Vector3 storedCoinEndPosition;
 	private int spawnCounter;
 	private Tweener _hideHudTween;
 
@@ -74,7 +74,7 @@ public class ReplayLevelPopup : InGamePopup
 		// it to the same place.
 		storedSmallHudPosition = smallHud.transform.localPosition;
 		storedCoinStartTransform = coinStartTransform.position;
-		storedCoinEndTransform = coinEndTransform.position;
+		storedCoinEndPosition = coinEndTransform.position;
 		_taskManager = MonoSingleton<ApplicationManager>.instance.GetTaskManager;
 		shareButton.onClick.AddListener(() => { OnShareButtonTouchHandler(); });
 		nextButton.onClick.AddListener(() => { OnNextButtonTouchHandler(); });
@@ -192,7 +192,7 @@ public class ReplayLevelPopup : InGamePopup
 			coin.transform.parent = transform;
 			coin.transform.position = coinStartTransform.position;
 			coin.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.4f);
-			coin.transform.DOMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
+			coin.transform.DOMove(storedCoinEndPosition, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
 			{
 				Garravel.MonoSingleton<SoundManager>.instance.PlaySound(SoundType.ui_coin_counter);
 				Destroy(coin);

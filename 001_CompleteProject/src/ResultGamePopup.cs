@@ -35,7 +35,7 @@ public class ResultGamePopup : InGamePopup
 
 	private Vector3 storedSmallHudPosition;
 	private Vector3 storedCoinStartTransform;
-	private Vector3 storedCoinEndTransform;
+	private Vector3 storedCoinEndPosition;
 	private int spawnCounter;
 	private bool _coinAnimationPlayed;
 	private Tweener _hideHudTween;
@@ -71,7 +71,7 @@ public class ResultGamePopup : InGamePopup
 
 		storedSmallHudPosition = smallHud.transform.localPosition;
 		storedCoinStartTransform = coinStartTransform.position;
-		storedCoinEndTransform = coinEndTransform.position;
+		storedCoinEndPosition = coinEndTransform.position;
 		// The counter starts at the old balance so runCounter can animate up by the reward.
 		coinsValueCounter.setCounterValue(coinsBeforeReward);
 		rewardValueText.GetComponent<CounterUpdate>().setCounterValue(_reward);
@@ -179,7 +179,7 @@ public class ResultGamePopup : InGamePopup
 			coin.transform.parent = transform;
 			coin.transform.position = coinStartTransform.position;
 			coin.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.4f);
-			coin.transform.DOMove(storedCoinEndTransform, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
+			coin.transform.DOMove(storedCoinEndPosition, 0.4f).SetEase(Ease.Linear).OnComplete(delegate
 			{
 				Garravel.MonoSingleton<SoundManager>.instance.PlaySound(SoundType.ui_coin_counter);
 				Destroy(coin);
