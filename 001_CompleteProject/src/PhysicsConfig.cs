@@ -355,8 +355,7 @@ public class PhysicsConfig : ScriptableObject {
 
     private bool ApplyMaterialSettings(Parameters param)
     {
-        PhysicsMaterial2D material = null;
-        material = param.material;
+        PhysicsMaterial2D material = param.material;
         if (material)
         {
             bool hasChanged = false;

@@ -57,7 +57,7 @@ public class PopupManager : MonoBehaviour
         public readonly List<PopupNode> childs = new List<PopupNode>();
         public object data;
 
-        public bool shoulbBeClosed;
+        public bool shouldBeClosed;
 
 
         /// <summary>
@@ -111,7 +111,7 @@ public class PopupManager : MonoBehaviour
         {
             var node = nodes[i];
             nodes.AddRange(node.childs);
-            if (node.shoulbBeClosed || node.popup == null)
+            if (node.shouldBeClosed || node.popup == null)
             {
                 continue;
             }
@@ -240,10 +240,10 @@ public class PopupManager : MonoBehaviour
             return;
         }
 
-        var newCurrentNodePretentend = GetNewCurrentNodePretentend();
+        var newCurrentNodeCandidate = GetNewCurrentNodeCandidate();
         // A new lower-priority popup, or one in another branch, does not interrupt the current
         // popup.
-        if (newCurrentNodePretentend == currentPopupNode)
+        if (newCurrentNodeCandidate == currentPopupNode)
         {
             return;
         }
@@ -289,8 +289,6 @@ public class PopupManager : MonoBehaviour
         // True if the closing node is the current popup or an ancestor of it. Either way the
         // current popup must animate out before the node can be removed.
         bool closePopupNodeIsCurrentPopupOrNodeIsRelatedWithCurrentPopup = PopupNodeIsRelatedWithCurrentPopup(closePopupNode);
-        // needToMoveOutCurrentPopup is computed but never read.
-        bool needToMoveOutCurrentPopup = closePopupNode.parent != null ? closePopupNode.parent.childs.Count <= 1 : popups.Count <= 1;
 
         if (!closePopupNodeIsCurrentPopupOrNodeIsRelatedWithCurrentPopup)
         {
@@ -419,20 +417,20 @@ public class PopupManager : MonoBehaviour
         }
     }
 
-    private void MarkToClose(PopupNode popup, bool isRoot, bool closeAll)
+    private void MarkToClose(PopupNode node, bool isRoot, bool closeAll)
     {
         // A detaching child climbs past every ancestor that is already marked. It is then inserted
         // at the slot of the topmost marked ancestor, so it takes that ancestor's place in the
         // queue.
-        if (!closeAll && !isRoot && !popup.shoulbBeClosed && popup.popup != null && popup.popup.DeatachOnParentClose)
+        if (!closeAll && !isRoot && !node.shouldBeClosed && node.popup != null && node.popup.DeatachOnParentClose)
         {
-            var originalParent = popup.parent;
+            var originalParent = node.parent;
             var firstClosedParentCandidate = originalParent;
-            var recomendedNewParent = popup;
+            var recommendedNewParent = node;
 
-            while (firstClosedParentCandidate != null && firstClosedParentCandidate.shoulbBeClosed)
+            while (firstClosedParentCandidate != null && firstClosedParentCandidate.shouldBeClosed)
             {
-                recomendedNewParent = firstClosedParentCandidate;
+                recommendedNewParent = firstClosedParentCandidate;
                 firstClosedParentCandidate = firstClosedParentCandidate.parent;
             }
 
@@ -440,30 +438,30 @@ public class PopupManager : MonoBehaviour
             {
                 if(originalParent != null)
                 {
-                    originalParent.childs.Remove(popup);
+                    originalParent.childs.Remove(node);
                 }
-                popup.parent = firstClosedParentCandidate;
+                node.parent = firstClosedParentCandidate;
                 //the rest of code resolves "New parent",(which is null by default)
                 if (firstClosedParentCandidate != null)
                 {
-                    int index = firstClosedParentCandidate.childs.IndexOf(recomendedNewParent);
+                    int index = firstClosedParentCandidate.childs.IndexOf(recommendedNewParent);
                     if(index < 0)
                     {
                         Debug.LogWarning("Something goes wrong!!!!");
                     }
                     // A failed IndexOf gives -1, which is clamped to 0. The sort that follows
                     // decides the final place anyway.
-                    firstClosedParentCandidate.childs.Insert(Math.Max(0, index), popup);
+                    firstClosedParentCandidate.childs.Insert(Math.Max(0, index), node);
                     SortPopupNodesList(firstClosedParentCandidate.childs);
                 }
                 else
                 {
-                    int index = popups.IndexOf(recomendedNewParent);
+                    int index = popups.IndexOf(recommendedNewParent);
                     if (index < 0)
                     {
                         Debug.LogWarning("Something goes wrong!!!!");
                     }
-                    popups.Insert(Math.Max(0, index), popup);
+                    popups.Insert(Math.Max(0, index), node);
                     SortPopupNodesList(popups);
                 }
             }
@@ -471,10 +469,10 @@ public class PopupManager : MonoBehaviour
             return;
         }
 
-        popup.shoulbBeClosed = true;
+        node.shouldBeClosed = true;
 
-        // A copy, as a detaching child leaves popup.childs while the loop runs.
-        var childs = popup.childs.ToArray();
+        // A copy, as a detaching child leaves node.childs while the loop runs.
+        var childs = node.childs.ToArray();
         for (int i = 0, len = childs.Length; i < len; i++)
         {
             MarkToClose(childs[i], false, closeAll);
@@ -491,7 +489,7 @@ public class PopupManager : MonoBehaviour
         for (int i = 0, count = popups.Count; i < count; i++)
         {
             var node = popups[i];
-            if(node.shoulbBeClosed)
+            if(node.shouldBeClosed)
             {
                 if (!PopupNodeIsRelatedWithCurrentPopup(node))
                 {
@@ -525,11 +523,11 @@ public class PopupManager : MonoBehaviour
 
 		// The next popup is the deepest first child of the first root. A child always shows on top
 		// of its parent, and higher priority sorts first.
-		currentPopupNode = GetNewCurrentNodePretentend();
+		currentPopupNode = GetNewCurrentNodeCandidate();
 
 		if (currentPopupNode != null)
 		{
-            if (currentPopupNode.shoulbBeClosed)
+            if (currentPopupNode.shouldBeClosed)
             {
                 Debug.LogError("PopupManager: something goes wrong, new current popup node has should be closed set to true");
             }
@@ -571,11 +569,11 @@ public class PopupManager : MonoBehaviour
 
                 checkingNextPopupToShowInProgress = false;
 
-                var realNewCurrentNodePretentend = GetNewCurrentNodePretentend();
+                var realNewCurrentNodeCandidate = GetNewCurrentNodeCandidate();
 
                 // While the popup was animating in, it may have been closed or outranked by a new
                 // popup. If so, the popup just shown moves out again.
-                if(currentPopupNode == null || currentPopupNode.shoulbBeClosed || currentPopupNode != realNewCurrentNodePretentend)
+                if(currentPopupNode == null || currentPopupNode.shouldBeClosed || currentPopupNode != realNewCurrentNodeCandidate)
                 {
                     if(currentPopupNode == null)
                     {
@@ -599,7 +597,7 @@ public class PopupManager : MonoBehaviour
     {
         if (somePopupsWasMarkedToClose)
         {
-            if (currentPopupNode != null && currentPopupNode.shoulbBeClosed)
+            if (currentPopupNode != null && currentPopupNode.shouldBeClosed)
             {
                 ClosePopup(currentPopupNode.popup);
             }
@@ -926,7 +924,7 @@ public class PopupManager : MonoBehaviour
         return 0;
     }
 
-    private PopupNode GetNewCurrentNodePretentend()
+    private PopupNode GetNewCurrentNodeCandidate()
     {
         if (popups.Count <= 0)
         {

@@ -95,7 +95,7 @@ public class PurchaseBehavior
     /// transaction id. Each new call replaces the stored one of its kind, so the handlers read
     /// whichever call was started last.
     /// </summary>
-    public void purchaseItem(ResourceDescription desc, int amount = 1, bool realCurrency = false, string recipt = "", string transactionID = "")
+    public void purchaseItem(ResourceDescription desc, int amount = 1, bool realCurrency = false, string receipt = "", string transactionID = "")
     {
         Debug.Log("Purchase item "+desc.typeId);
         if(!realCurrency)
@@ -108,7 +108,7 @@ public class PurchaseBehavior
         }
         else
         {
-            this.callPurchase = new CallPayment(desc, transactionID, recipt);
+            this.callPurchase = new CallPayment(desc, transactionID, receipt);
             this.callPurchase.successful += OnPaymentSuccessfulHandler;
             this.callPurchase.failed += OnPaymentFailedHandler;
             
