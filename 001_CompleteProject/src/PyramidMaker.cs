@@ -40,18 +40,18 @@ public class PyramidMaker : MonoBehaviour
             float deltaHalf = inLineAmount * 0.5f - 0.5f;
             // Row i sits (i + 0.5) block heights above this object, so the bottom row rests half a
             // block up.
-            Vector2 newPostion = new Vector2(position.x - deltaHalf * itemSize.x, position.y + (i + 0.5f) * itemSize.y);
+            Vector2 newPosition = new Vector2(position.x - deltaHalf * itemSize.x, position.y + (i + 0.5f) * itemSize.y);
             for (int j = 0; j < inLineAmount; j++)
             {
                 GameObject go = GameObject.Instantiate(prefab);
                 go.transform.parent = parent;
-                go.transform.localPosition = newPostion;
+                go.transform.localPosition = newPosition;
                 go.transform.localScale = prefab.transform.localScale;
                 go.transform.localRotation = prefab.transform.localRotation;
                 go.SetActive(true);
                 // Settings are applied after the block is placed and activated.
                 physicsConfig.ApplyLineSettings(go);
-                newPostion += Vector2.right * itemSize.x;
+                newPosition += Vector2.right * itemSize.x;
             }
         }
     }

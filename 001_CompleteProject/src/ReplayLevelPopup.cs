@@ -32,7 +32,7 @@ public class ReplayLevelPopup : InGamePopup
 	public Transform coinEndTransform;
 	public GameObject smallHud;
 	private Vector3 storedSmallHudPosition;
-	private Vector3 storedCoinStartTransform;
+	private Vector3 storedCoinStartPosition;
 	private Vector3 storedCoinEndPosition;
 	private int spawnCounter;
 	private Tweener _hideHudTween;
@@ -73,7 +73,7 @@ public class ReplayLevelPopup : InGamePopup
 		// Positions are captured before any tween moves the HUD, so ShowSmallHud can always return
 		// it to the same place.
 		storedSmallHudPosition = smallHud.transform.localPosition;
-		storedCoinStartTransform = coinStartTransform.position;
+		storedCoinStartPosition = coinStartTransform.position;
 		storedCoinEndPosition = coinEndTransform.position;
 		_taskManager = MonoSingleton<ApplicationManager>.instance.GetTaskManager;
 		shareButton.onClick.AddListener(() => { OnShareButtonTouchHandler(); });

@@ -34,7 +34,7 @@ public class ResultGamePopup : InGamePopup
 	private LevelObject nextLevel;
 
 	private Vector3 storedSmallHudPosition;
-	private Vector3 storedCoinStartTransform;
+	private Vector3 storedCoinStartPosition;
 	private Vector3 storedCoinEndPosition;
 	private int spawnCounter;
 	private bool _coinAnimationPlayed;
@@ -70,7 +70,7 @@ public class ResultGamePopup : InGamePopup
 		}
 
 		storedSmallHudPosition = smallHud.transform.localPosition;
-		storedCoinStartTransform = coinStartTransform.position;
+		storedCoinStartPosition = coinStartTransform.position;
 		storedCoinEndPosition = coinEndTransform.position;
 		// The counter starts at the old balance so runCounter can animate up by the reward.
 		coinsValueCounter.setCounterValue(coinsBeforeReward);

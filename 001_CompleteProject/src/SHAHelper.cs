@@ -28,14 +28,13 @@ public class SHAHelper  {
 
 		byte[] inputBytes = Encoding.UTF8.GetBytes(concatenated);
 		byte[] hash;
-		using (SHA512 sha256 = new SHA512Managed())
+		using (SHA512 sha512 = new SHA512Managed())
 		{
-			hash = sha256.ComputeHash(inputBytes);
+			hash = sha512.ComputeHash(inputBytes);
 		}
-		string hashStr = string.Empty;
 		// BitConverter gives "AB-CD-..."; removing dashes and lowering turns it into plain
 		// "abcd...".
-		hashStr = System.BitConverter.ToString(hash);
+		string hashStr = System.BitConverter.ToString(hash);
 		hashStr = hashStr.Replace("-", string.Empty);
 		hashStr = hashStr.ToLower();
 		return hashStr;

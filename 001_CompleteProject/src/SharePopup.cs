@@ -30,7 +30,7 @@ public class SharePopup : InGamePopup
 
 		if (MonoSingleton<ApplicationManager>.instance.VideoRecordingManager.IsAvaliable())
 		{
-			shareVideoButton.onClick.AddListener(OnShareViedeoButtonTouchHandler);
+			shareVideoButton.onClick.AddListener(OnShareVideoButtonTouchHandler);
 		}
 
 		shareImageButton.onClick.AddListener(OnShareImageButtonTouchHandler);
@@ -38,7 +38,7 @@ public class SharePopup : InGamePopup
 		shareTwitterButton.onClick.AddListener(OnShareTwitterButtonTouchHandler);
 	}
 
-	private void OnShareViedeoButtonTouchHandler()
+	private void OnShareVideoButtonTouchHandler()
 	{
 		if (MonoSingleton<ApplicationManager>.instance.VideoRecordingManager.IsAvaliable())
 		{

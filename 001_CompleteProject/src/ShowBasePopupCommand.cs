@@ -8,12 +8,12 @@ public class ShowBasePopupCommand : BaseCommand
     /// The field is per instance. Appending the name in the constructor gives for example
     /// "Popups/Shop".
     /// </summary>
-    private String PREFAB_RESOURCE_PATH = "Popups/";
+    private String prefabResourcePath = "Popups/";
     private object _data;
 
     public ShowBasePopupCommand(string popupName, object data = null)
     {
-        PREFAB_RESOURCE_PATH += popupName;
+        prefabResourcePath += popupName;
         _data = data;
     }
 
@@ -21,8 +21,8 @@ public class ShowBasePopupCommand : BaseCommand
     {
         // Resources.Load returns null for an unknown name. Instantiate then fails, and no popup is
         // shown.
-        var popupPrefab = Resources.Load<GameObject>(PREFAB_RESOURCE_PATH);
-        var popupGameObject = GameObject.Instantiate(popupPrefab) as GameObject;
+        var popupPrefab = Resources.Load<GameObject>(prefabResourcePath);
+        var popupGameObject = GameObject.Instantiate(popupPrefab);
         // The command counts as opened before Show. It stays opened until Cleanup runs on close or
         // cancel.
         IsOpened = true;

@@ -42,7 +42,7 @@ public class SnapListHorizontal : MonoBehaviour
 	private int elementLength;
 	private float deltaX;
 	private string result;
-    private float time = 3f;
+    private float snapSpeed = 3f;
     private Vector2 newPosition;
     private float newX;
 
@@ -147,10 +147,10 @@ public class SnapListHorizontal : MonoBehaviour
     /// </summary>
     private void AddListener(GameObject button, int index)
     {
-        button.GetComponent<Button>().onClick.AddListener(() => { DoSomething(index); });
+        button.GetComponent<Button>().onClick.AddListener(() => { OnElementClicked(index); });
     }
 
-    private void DoSomething(int index)
+    private void OnElementClicked(int index)
     {
         if (ButtonClicked != null)
             ButtonClicked.Invoke(index);
@@ -199,7 +199,7 @@ public class SnapListHorizontal : MonoBehaviour
     {
         // Eases by deltaTime * 3 of the remaining gap per frame, e.g. about 5% at 60 fps. The
         // speed therefore depends on frame rate.
-        newX = Mathf.Lerp(_scrollingPanel.anchoredPosition.x, position, Time.deltaTime * time);
+        newX = Mathf.Lerp(_scrollingPanel.anchoredPosition.x, position, Time.deltaTime * snapSpeed);
         newPosition = new Vector2(newX, _scrollingPanel.anchoredPosition.y);
         _scrollingPanel.anchoredPosition = newPosition;
     }
