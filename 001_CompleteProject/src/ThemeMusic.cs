@@ -74,9 +74,9 @@ public class ThemeMusic : MonoSingleton<ThemeMusic>
 		DontDestroyOnLoad (this.gameObject);
 
 		// Clips are keyed by asset name; two clips with the same name make Add throw.
-		foreach (var cl in musics)
+		foreach (var clip in musics)
 		{
-			audioClips.Add (cl.name, cl);
+			audioClips.Add (clip.name, clip);
 		}
 
 		PlayMusic (playOnAwake);
@@ -110,8 +110,8 @@ public class ThemeMusic : MonoSingleton<ThemeMusic>
 		tween.CancelAction ();
 
 		tween.StartAction (Sequence.Get (
-			UpdateValue.Get (volume, to, fadeTime, (float rate) => {
-				volume = rate;
+			UpdateValue.Get (volume, to, fadeTime, (float newVolume) => {
+				volume = newVolume;
 				audioVolume = volume;
 			}),
 			Garravel.Call.Get (()=>{

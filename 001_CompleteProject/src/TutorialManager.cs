@@ -140,9 +140,9 @@ public class TutorialManager : MonoBehaviour
 		}
 		Vector3[] path = _levelDefinition.paths[currentIndex].path;
 		tutorialPen.GetComponent<RectTransform>().position = path[0];
-		PathType bezier = _levelDefinition.paths[currentIndex].bezier == true ? PathType.CatmullRom : PathType.Linear;
+		PathType pathType = _levelDefinition.paths[currentIndex].bezier == true ? PathType.CatmullRom : PathType.Linear;
 		// Each path takes 2 seconds; bezier paths are traced as Catmull-Rom curves.
-		target.DOPath(path, 2, bezier, PathMode.Full3D, 10).OnComplete(AnimatePen);
+		target.DOPath(path, 2, pathType, PathMode.Full3D, 10).OnComplete(AnimatePen);
 		currentIndex++;
 	}
 }

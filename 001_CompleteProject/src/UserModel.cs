@@ -26,9 +26,9 @@ public class UserModel{
 	private ObscuredInt _adsLevelSelectorMod;
 	private ObscuredInt _adsSettingsMod;
 	private ObscuredBool _isChartboostActive;
-	private bool _isVideoRecordingAvaliable;
+	private bool _isVideoRecordingAvailable;
 	private int _version;
-	private bool _gameCenterAvaliable;
+	private bool _gameCenterAvailable;
 
 	private DataBank _dataBank;
 	
@@ -49,24 +49,24 @@ public class UserModel{
 	
 	public UserModel(){
 		_crateLocalAccount = ObscuredPrefs.GetBool(UserModelConst.CRATE_LOCAL_ACCOUNT_PREFS, false);
-		_isVideoRecordingAvaliable = ObscuredPrefs.GetBool(UserModelConst.VIDEO_RECORDING_AVALIABLE, false);
-		_gameCenterAvaliable = ObscuredPrefs.GetBool(UserModelConst.GAME_CENTER_AVAILABLE, false);
+		_isVideoRecordingAvailable = ObscuredPrefs.GetBool(UserModelConst.VIDEO_RECORDING_AVALIABLE, false);
+		_gameCenterAvailable = ObscuredPrefs.GetBool(UserModelConst.GAME_CENTER_AVAILABLE, false);
 		_userName = ObscuredPrefs.GetString(UserModelConst.USER_NAME_PREFS, string.Empty);
 		_userLocalLogin = ObscuredPrefs.GetString(UserModelConst.USER_LOCAL_LOGIN_PREFS , string.Empty);
 		_version = ObscuredPrefs.GetInt(UserModelConst.VERSION_PREFS, 1);
 		string doubleRewardWatchedLvls = ObscuredPrefs.GetString(ResourceParser.DOUBLE_REWARD_WATCHED_LVLS, string.Empty);
 		// Split on an empty stored string gives one empty entry, and this list, unlike the
 		// unlocked one, keeps it.
-		string[] strDRWLvl = doubleRewardWatchedLvls.Split(',');
-		foreach(var key in strDRWLvl){
+		string[] strDoubleRewardLevels = doubleRewardWatchedLvls.Split(',');
+		foreach(var key in strDoubleRewardLevels){
 			if(!_doubleRewardLevelNames.Contains(key)){
 				_doubleRewardLevelNames.Add(key);
 			}
 
 		}
 
-		string UnlockedLevels = ObscuredPrefs.GetString(ResourceParser.UNLOCKED_LVLS, string.Empty);
-		string[] strUnlockedLevels = UnlockedLevels.Split(',');
+		string unlockedLevels = ObscuredPrefs.GetString(ResourceParser.UNLOCKED_LVLS, string.Empty);
+		string[] strUnlockedLevels = unlockedLevels.Split(',');
 		foreach(var key in strUnlockedLevels){
 			// Empty keys are skipped, so an empty stored string gives an empty list.
 			if(!_unlockedLevelNames.Contains(key) && key.Length > 0){
@@ -123,18 +123,18 @@ public class UserModel{
 	}
 
 	public bool IsVideoRecordingAvaliable{
-		get { return _isVideoRecordingAvaliable; }
+		get { return _isVideoRecordingAvailable; }
 		set { 
-			_isVideoRecordingAvaliable = value;
-			ObscuredPrefs.SetBool(UserModelConst.VIDEO_RECORDING_AVALIABLE, _isVideoRecordingAvaliable);	 
+			_isVideoRecordingAvailable = value;
+			ObscuredPrefs.SetBool(UserModelConst.VIDEO_RECORDING_AVALIABLE, _isVideoRecordingAvailable);	 
 		}
 	}
 
 	public bool gameCenterAvaliable{
-		get { return _gameCenterAvaliable; }
+		get { return _gameCenterAvailable; }
 		set { 
-			_gameCenterAvaliable = value;
-			ObscuredPrefs.SetBool(UserModelConst.GAME_CENTER_AVAILABLE, _gameCenterAvaliable);	 
+			_gameCenterAvailable = value;
+			ObscuredPrefs.SetBool(UserModelConst.GAME_CENTER_AVAILABLE, _gameCenterAvailable);	 
 		}
 	}
 

@@ -118,12 +118,12 @@ public class UserModelConst {
 
 				// The levels are read again with a second JSON library because only its object
 				// exposes the key list passed to parseUnlockedLevels.
-				var levelNames =new JSONObject(jsonString).GetField(RESPONSE).GetField(USER).GetField(LEVELS);
-                if (levelNames != null)
+				var levelsJson =new JSONObject(jsonString).GetField(RESPONSE).GetField(USER).GetField(LEVELS);
+                if (levelsJson != null)
                 {
-                    if (levelNames.Count > 0)
+                    if (levelsJson.Count > 0)
                     {
-                        parseUnlockedLevels(levelNames.keys);
+                        parseUnlockedLevels(levelsJson.keys);
                     }
                     else
                     {

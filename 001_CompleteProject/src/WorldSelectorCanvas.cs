@@ -28,7 +28,7 @@ public class WorldSelectorCanvas : MonoBehaviour,IMainManuCanvas {
     /// <summary>
     /// Entries are matched to slots by index, so slots must not hold more entries than this list.
     /// </summary>
-    private static List<FakeWorld> fakeWorldName = new List<FakeWorld>(){
+    private static List<FakeWorld> fakeWorlds = new List<FakeWorld>(){
 		new FakeWorld("Egipt",true,LevelConst.EGYTP_WORLD_INDEX),
 		new FakeWorld("Pirates",true,LevelConst.PIRATES_WORLD_INDEX),
 		new FakeWorld("China",true,LevelConst.CHINA_WORLD_INDEX),
@@ -52,7 +52,7 @@ public class WorldSelectorCanvas : MonoBehaviour,IMainManuCanvas {
     private void PopulateList(){
 		for (int i = 0; i < slots.Count; i++) {
 			WorldSelectorSlot worldSelectorSlot = slots[i];
-			worldSelectorSlot.Init(mainMenuController,fakeWorldName[i].worldName,fakeWorldName[i].isActive, fakeWorldName[i].worldIndex);
+			worldSelectorSlot.Init(mainMenuController,fakeWorlds[i].worldName,fakeWorlds[i].isActive, fakeWorlds[i].worldIndex);
 		}
 
 		listIsPopulated = true;
