@@ -64,16 +64,15 @@ namespace Garravel
 					FileInfo fileInfo = new FileInfo(logPath);
 					// The previous run's log is renamed by its creation time, e.g.
 					// game_log_2024.01.31_09.05.07.txt, so each session starts a fresh file.
-					string newPath = Path.Combine(PathsHelper.ExternalStoragePersistantPath, string.Format("{0}_{1}.{2}", "game_log", fileInfo.CreationTimeUtc.ToString(DATE_TIME_FORMAT), "txt"));
+					string newPath = Path.Combine(PathsHelper.ExternalStoragePersistantPath, string.Format("{0}_{1}.{2}", GameLogConstants.LOG_FILE_NAME, fileInfo.CreationTimeUtc.ToString(DATE_TIME_FORMAT), GameLogConstants.LOG_FILE_EXT));
 					File.Move(logPath, newPath);
 				}
 				catch (Exception exc)
 				{
 					Debug.LogException(exc);
 				}
-				var files = GameLogConstants.AllSharedLogBackupPaths;
 				// Pruning runs only after a rename attempt, keeping at most 30 backups.
-				IOUtils.LimitFilesToLatest(files, LOG_FILES_MAX_BACKUPS_COUNT);
+				IOUtils.LimitFilesToLatest(GameLogConstants.AllSharedLogBackupPaths, LOG_FILES_MAX_BACKUPS_COUNT);
 			}
 			if (Scheduler.Instance)
 			{
@@ -100,10 +99,10 @@ namespace Garravel
 			saveThread.Start();
 			Application.quitting += Quit;
 			{
-				var exc = new StackTrace(1);
+				var trace = new StackTrace(1);
 				// Skips one frame so the trace starts at whatever triggered the static
 				// constructor.
-				Log(new string[0], LogPriority.Info, string.Format("Game Log Start: {0}", DateTime.UtcNow.ToString("yyyy.MM.dd HH:mm:ss")), exc.ToString());
+				Log(new string[0], LogPriority.Info, string.Format("Game Log Start: {0}", DateTime.UtcNow.ToString("yyyy.MM.dd HH:mm:ss")), trace.ToString());
 			}
 		}
 
@@ -159,8 +158,7 @@ namespace Garravel
 			// one is costly.
 			if ((priority & GameLogConstants.keepStackTraceForPriority) != 0)
 			{
-				var exc = new StackTrace(stackFramesToSkip);
-				stackTrace = exc.ToString();
+				stackTrace = new StackTrace(stackFramesToSkip).ToString();
 			}
 			Log(tags, priority, message, stackTrace);
 		}
@@ -196,8 +194,7 @@ namespace Garravel
 				stackTrace = inner.StackTrace;
 				builder.AppendFormat("\nCaused by {0}: {1}", inner.GetType().Name, inner.Message);
 			}
-			string message = builder.ToString();
-			Log(tags, priority, message, stackTrace);
+			Log(tags, priority, builder.ToString(), stackTrace);
 		}
 
 		private static void InternalFlush()
@@ -388,14 +385,14 @@ namespace Garravel
 			}
 		}
 
-		private static void WriteLogs(StreamWriter stream, List<LogEntry> log)
+		private static void WriteLogs(StreamWriter stream, List<LogEntry> entries)
 		{
 			// One dictionary is reused for every entry, so "stack" must be removed when absent or
 			// the previous entry's trace would leak into this line.
 			var json = new Dictionary<string, object>(4);
-			for (int i = 0, iend = log.Count; i < iend; ++i)
+			for (int i = 0, iend = entries.Count; i < iend; ++i)
 			{
-				LogEntry entry = log[i];
+				LogEntry entry = entries[i];
 				json["time"] = entry.timestamp;
 				json["tags"] = entry.tags;
 				json["prio"] = (int)entry.priority;

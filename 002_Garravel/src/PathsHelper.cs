@@ -58,8 +58,7 @@ namespace Garravel
 		{
 			get
 			{
-				string result = UnityEngine.Application.temporaryCachePath;
-				return result;
+				return UnityEngine.Application.temporaryCachePath;
 			}
 		}
 		public static bool InternalAndExternalAreTheSame
@@ -94,8 +93,7 @@ namespace Garravel
 				return;
 			}
 			initialized = true;
-			var versionInfoSource = VersionInfo.GetDefaultVersionInfo();
-			string bundle = versionInfoSource.bundleIdentifier;
+			string bundle = VersionInfo.GetDefaultVersionInfo().bundleIdentifier;
 			
 			string rez = null;
 			try

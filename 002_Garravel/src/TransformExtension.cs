@@ -88,10 +88,10 @@ public static class TransformExtension
 		{
 			foreach (Transform tChild in transform)
 			{
-				Transform tFinded = tChild.FindInHierarchyByName(name);
-				if (tFinded)
+				Transform tFound = tChild.FindInHierarchyByName(name);
+				if (tFound)
 				{
-					return tFinded;
+					return tFound;
 				}
 			}
 		}
@@ -145,14 +145,14 @@ public static class TransformExtension
 	/// Only direct children are sorted and visited. Children with the same name keep no guaranteed
 	/// order, because List.Sort is not stable.
 	/// </summary>
-	public static void VisitChildsInNamesOrder(this Transform transform, System.Action<Transform> action, System.StringComparison comparisionMethod)
+	public static void VisitChildsInNamesOrder(this Transform transform, System.Action<Transform> action, System.StringComparison comparisonMethod)
 	{
 		List<Transform> ts = new List<Transform>(transform.childCount);
 		foreach(Transform t in transform)
 		{
 			ts.Add(t);
 		}
-		ts.Sort((Transform x, Transform y) =>{return string.Compare(x.name, y.name, comparisionMethod);});
+		ts.Sort((Transform x, Transform y) =>{return string.Compare(x.name, y.name, comparisonMethod);});
 		for (int i=0,imax = ts.Count; i < imax; i++)
 		{
 			action(ts[i]);
@@ -242,11 +242,11 @@ public static class TransformExtension
 	
 	public static void RecurentRemoveByName(this Transform transform, string text )
 	{
-		List<Transform> updatedList = new List<Transform>();
-		RecurentUpdateListRoRemove(transform, updatedList, text);
-		for (int i = 0, imax = updatedList.Count; i < imax; i++)
+		List<Transform> toRemove = new List<Transform>();
+		RecurentUpdateListToRemove(transform, toRemove, text);
+		for (int i = 0, imax = toRemove.Count; i < imax; i++)
 		{
-			Transform tr = updatedList[i];
+			Transform tr = toRemove[i];
 			if (tr != null)
 			{
 				if (Application.isPlaying)
@@ -261,7 +261,7 @@ public static class TransformExtension
 		}
 	}
 
-	private static void RecurentUpdateListRoRemove(Transform container, List<Transform> toRemove, string text)
+	private static void RecurentUpdateListToRemove(Transform container, List<Transform> toRemove, string text)
 	{
 		if (container.name.IndexOf(text, System.StringComparison.OrdinalIgnoreCase) >= 0)
 		{
@@ -272,7 +272,7 @@ public static class TransformExtension
 		}
 		foreach (Transform child in container)
 		{
-			RecurentUpdateListRoRemove(child, toRemove, text);
+			RecurentUpdateListToRemove(child, toRemove, text);
 		}
 	}
 }
