@@ -229,7 +229,7 @@ namespace Example
             pyramid.parent = Child(tools, "pyramid").transform;
         }
 
-        /// <summary>The four walls round the 1080x1920 canvas, the side ones turned upright.</summary>
+        /// <summary>The four walls round the 1080x1920 canvas, the side ones turned upright, each with its helper collider.</summary>
         static void Walls(WallController walls, GameObject canvas)
         {
             walls.canvasRect = (RectTransform)canvas.transform;
@@ -237,6 +237,18 @@ namespace Example
             walls.wallBottom = Wall(canvas, "wallBottom", 0, -980, 0);
             walls.wallLeft = Wall(canvas, "wallLeft", -560, 0, 90);
             walls.wallRight = Wall(canvas, "wallRight", 560, 0, 90);
+            walls.helperWallTopCollider = HelperCollider(walls.wallTop);
+            walls.helperWallBottomCollider = HelperCollider(walls.wallBottom);
+            walls.helperWallLeftCollider = HelperCollider(walls.wallLeft);
+            walls.helperWallRightCollider = HelperCollider(walls.wallRight);
+        }
+
+        /// <summary>
+        /// A wall's helper collider lies with its wall, outside the play area; WallController.Init sizes it.
+        /// </summary>
+        static BoxCollider2D HelperCollider(GameObject wall)
+        {
+            return Child(wall, "helperCollider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
         }
 
         static GameObject Wall(GameObject canvas, string name, float x, float y, float angle)

@@ -97,6 +97,25 @@ namespace Game.Tests
                 Device.Run<string>((Func<string, string, string>)Blocked, server.BaseUrl, dataPath));
         }
 
+        static string Crossed(string url, string data)
+        {
+            OpenLevel(url, data, 1, 1);
+            Func<Vector2[], Collider2D[]> reach = points =>
+            {
+                Program.Draw(points);
+                return UnityEngine.Object.FindObjectsOfType<FastLineRendererController>().Last(l => l.GetComponents<Collider2D>().Length > 0).GetComponents<Collider2D>();
+            };
+            Collider2D[] down = reach(new[] { new Vector2(150, 300), new Vector2(150, 100), new Vector2(150, -100), new Vector2(150, -300) });
+            Collider2D[] across = reach(new[] { new Vector2(-150, 40), new Vector2(0, 40), new Vector2(150, 40) });
+            return "down to " + down.Min(c => c.bounds.min.y) + ", across to " + Mathf.Round(across.Max(c => c.bounds.max.x));
+        }
+
+        [Fact]
+        public void AStrokeCrossesTheScreensMiddleAndStopsAtAnUprightBar()
+        {
+            Assert.Equal("down to -312, across to -40", Device.Run<string>((Func<string, string, string>)Crossed, server.BaseUrl, dataPath));
+        }
+
         static string Makers(string url, string data)
         {
             OpenLevel(url, data, 0, 1);
